@@ -18,7 +18,7 @@ nohup dotnet stubs/sqlserver/bin/out/sqlserver.dll 14330 "$DATA/selraria.db" db/
 echo $! >"$DATA/sqlserver.pid"
 nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$DATA/mailbox" >"$DATA/smtp.log" 2>&1 &
 echo $! >"$DATA/smtp.pid"
-MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/app:"$ROOT/src" /socket=tcp:127.0.0.1:9000 >"$DATA/fastcgi.log" 2>&1 &
+TMPDIR="$DATA/tmp" MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/app:"$ROOT/src" /socket=tcp:127.0.0.1:9000 >"$DATA/fastcgi.log" 2>&1 &
 echo $! >"$DATA/fastcgi.pid"
 sed -e "s|@DATA@|$DATA|g" nginx.conf >"$DATA/nginx.conf"
 started 14330; started 25; started 9000

@@ -1,0 +1,173 @@
+// Test harness: builds and starts the site on a fresh database with run.sh, keeps cookies,
+// and posts forms back as a browser would (all fields, hidden ones included, plus the button pressed).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+[CollectionDefinition("site")]
+public class SiteCollection : ICollectionFixture<Site> { }
+
+public class Site : IDisposable
+{
+    public const string Root = "http://127.0.0.1:8080/app/";
+    public static readonly string Repo = FindRepo();
+    public readonly string Data = Path.Combine(Path.GetTempPath(), "selraria-test-" + Guid.NewGuid().ToString("N"));
+
+    public Site() { Run(""); }
+    public void Dispose() { Run("stop"); }
+
+    static string FindRepo()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "run.sh"))) dir = Path.GetDirectoryName(dir);
+        return dir;
+    }
+
+    void Run(string arg)
+    {
+        var psi = new ProcessStartInfo("bash", "run.sh " + arg) { WorkingDirectory = Repo, RedirectStandardOutput = true };
+        psi.Environment["DATA"] = Data;
+        using var p = Process.Start(psi);
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        if (p.ExitCode != 0) throw new Exception("run.sh " + arg + " failed: " + output);
+    }
+
+    public string Mailbox => Path.Combine(Data, "mailbox");
+
+    public static SqlConnection Db()
+    {
+        var con = new SqlConnection("Data Source=127.0.0.1,14330;Initial Catalog=selraria;User ID=sa;Password=sa;Encrypt=false;Pooling=false");
+        con.Open();
+        return con;
+    }
+
+    public static object Scalar(string sql, params (string, object)[] pars)
+    {
+        using var con = Db();
+        using var cmd = new SqlCommand(sql, con);
+        foreach (var (n, v) in pars) cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
+        return cmd.ExecuteScalar();
+    }
+
+    public static void Exec(string sql, params (string, object)[] pars)
+    {
+        using var con = Db();
+        using var cmd = new SqlCommand(sql, con);
+        foreach (var (n, v) in pars) cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
+        cmd.ExecuteNonQuery();
+    }
+}
+
+/// <summary>A browser: cookies, the last page, and its form posted back.</summary>
+public class Browser
+{
+    readonly HttpClient http;
+    public string Html = "";
+    public Uri Url;
+    public HttpResponseMessage Response;
+
+    public Browser()
+    {
+        http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true });
+        http.Timeout = TimeSpan.FromMinutes(3);
+    }
+
+    public static Browser Login(string user = "admin", string password = "admin")
+    {
+        var b = new Browser();
+        b.Get("default.aspx");
+        b.Post("btn_ok", new() { ["tb_user"] = user, ["tb_password"] = password, ["AuthCode1"] = b.Captcha() });
+        Assert.EndsWith("frame/main.html", b.Url.AbsolutePath);
+        return b;
+    }
+
+    public string Captcha() => Regex.Match(Html, "id=\"AuthCode1_code\">(\\d+)<").Groups[1].Value;
+
+    public string Get(string url)
+    {
+        Url = new Uri(new Uri(Site.Root), url);
+        return Read(http.GetAsync(Url).Result);
+    }
+
+    string Read(HttpResponseMessage r)
+    {
+        Response = r;
+        Url = r.RequestMessage.RequestUri;
+        Html = r.Content.ReadAsStringAsync().Result;
+        Assert.True(r.IsSuccessStatusCode, Url + ": " + (int)r.StatusCode + "\n" + Html);
+        return Html;
+    }
+
+    /// <summary>The form's fields as a browser would post them.</summary>
+    public Dictionary<string, string> Fields()
+    {
+        var f = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(Html, "<input\\b[^>]*>", RegexOptions.IgnoreCase))
+        {
+            string tag = m.Value, name = Attr(tag, "name"), type = (Attr(tag, "type") ?? "text").ToLower();
+            if (name == null || type is "submit" or "button" or "image" or "file" or "reset") continue;
+            if ((type is "checkbox" or "radio") && !Regex.IsMatch(tag, "\\schecked", RegexOptions.IgnoreCase)) continue;
+            f[name] = WebUtility.HtmlDecode(Attr(tag, "value") ?? (type == "checkbox" ? "on" : ""));
+        }
+        foreach (Match m in Regex.Matches(Html, "<select\\b([^>]*)>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+        {
+            string name = Attr(m.Groups[1].Value, "name");
+            if (name == null) continue;
+            var options = Regex.Matches(m.Groups[2].Value, "<option\\b([^>]*)>", RegexOptions.IgnoreCase).Select(o => o.Groups[1].Value).ToList();
+            var chosen = options.FirstOrDefault(o => Regex.IsMatch(o, "selected", RegexOptions.IgnoreCase)) ?? options.FirstOrDefault();
+            if (chosen != null) f[name] = WebUtility.HtmlDecode(Attr(chosen, "value") ?? "");
+        }
+        foreach (Match m in Regex.Matches(Html, "<textarea\\b([^>]*)>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+        {
+            string name = Attr(m.Groups[1].Value, "name");
+            if (name != null) f[name] = WebUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
+        }
+        return f;
+    }
+
+    static string Attr(string tag, string name)
+    {
+        var m = Regex.Match(tag, "\\s" + name + "\\s*=\\s*(\"([^\"]*)\"|'([^']*)')", RegexOptions.IgnoreCase);
+        return m.Success ? WebUtility.HtmlDecode(m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value) : null;
+    }
+
+    /// <summary>Posts the form back: its fields, the changes given, and the button pressed
+    /// (a name, posted with its value; or "__EVENTTARGET=x" for a link or auto-postback control).</summary>
+    public string Post(string button, Dictionary<string, string> changes = null, Dictionary<string, string> files = null)
+    {
+        var f = Fields();
+        if (changes != null) foreach (var kv in changes) f[kv.Key] = kv.Value;
+        if (button != null && button.StartsWith("__EVENTTARGET="))
+        {
+            f["__EVENTTARGET"] = button.Substring(14);
+        }
+        else if (button != null)
+        {
+            var b = Regex.Match(Html, "<input\\b[^>]*name=\"" + Regex.Escape(button) + "\"[^>]*>");
+            f[button] = b.Success ? Attr(b.Value, "value") ?? "" : "";
+        }
+        string action = Attr(Regex.Match(Html, "<form\\b[^>]*>", RegexOptions.IgnoreCase).Value, "action");
+        var target = new Uri(Url, action ?? Url.PathAndQuery);
+        HttpContent content;
+        if (files == null) content = new FormUrlEncodedContent(f);
+        else
+        {
+            var mp = new MultipartFormDataContent();
+            foreach (var kv in f) mp.Add(new StringContent(kv.Value), kv.Key);
+            foreach (var kv in files) mp.Add(new ByteArrayContent(File.ReadAllBytes(kv.Value)), kv.Key, Path.GetFileName(kv.Value));
+            content = mp;
+        }
+        return Read(http.PostAsync(target, content).Result);
+    }
+
+    /// <summary>The text of an alert('...') the page writes out, or "".</summary>
+    public string Alert() => Regex.Match(Html, "alert\\('([^']*)'\\)").Groups[1].Value;
+}
