@@ -223,6 +223,7 @@ namespace selraria
             }
             else
             {
+                if (Request.QueryString["menuId"] != null) menu_id = Request.QueryString["menuId"];
                 InitJavaScritp();
                 base.OnInit(e);
             }
