@@ -555,7 +555,7 @@ namespace selraria.aspx.jq
                     File.Delete(a_file);
                     con.executesql(sql);
                     ShowMessage("文件删除成功!");
-                    databind();
+                    if (isnew) databind1();else databind();
                 }
                 catch
                 {

@@ -738,7 +738,7 @@ namespace selraria.aspx.jq
                     con.executesql(sql);
 
                     ShowMessage("文件删除成功!");
-                    databind();
+                    if (isnew) databind1(); else databind();
                 }
                 catch
                 {

@@ -620,7 +620,7 @@ namespace selraria.aspx.jq
             else
             {
                 sql1 = @" begin tran update t_holiday_apply set next_approve_man='" + next_man
-                + "',approve_state='" + sqlstr(appstate) + "',cur_approve_man='" + cur_man + "',all_approve_man=isnull(all_approve_man,'')+','+'" + cur_per + "',cur_approve_man='" + cur_per + "',approve_end_date='" + cur_date + "'  where id=" + id
+                + "',approve_state='" + sqlstr(appstate) + "',all_approve_man=isnull(all_approve_man,'')+','+'" + cur_per + "',cur_approve_man='" + cur_per + "',approve_end_date='" + cur_date + "'  where id=" + id
                        + " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values("
                        + id + ",'" + cur_per + "','" + cur_date
                        + "','" + note + "',1,'" + cur_ap_role + "') "
@@ -761,7 +761,7 @@ namespace selraria.aspx.jq
                         System.IO.File.Delete(_path);
                         con.executesql(sql);
                         ShowMessage("文件删除成功!");
-                        databind();
+                        if (isnew) databind1(); else databind();
                     }
                     catch
                     {
