@@ -6,6 +6,7 @@
         Response.ContentType = "application/octet-stream";
         Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(System.IO.Path.GetFileName(f)));
         Response.WriteFile(f);
+        Response.End();
     }
     else Response.StatusCode = 404;
 %>

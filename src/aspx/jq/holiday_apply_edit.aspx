@@ -28,7 +28,7 @@ function clrman() { document.getElementById('hd_next_approve_id').value = ''; do
 <Columns>
 <asp:CommandField ShowDeleteButton="true" ButtonType="Image" DeleteText="删除" />
 <asp:BoundField DataField="phy_file_name" />
-<asp:TemplateField HeaderText="附件"><ItemTemplate><asp:HyperLink ID="hl_file" runat="server" NavigateUrl='<%# getpath(Eval("phy_file_name")) %>' Text='<%# Eval("file_name") %>' /><%# getstr(Eval("file_size")) %></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="附件"><ItemTemplate><asp:HyperLink ID="hl_file" runat="server" NavigateUrl='<%# getpath(DataBinder.Eval(Container.DataItem, "phy_file_name")) %>' Text='<%# DataBinder.Eval(Container.DataItem, "file_name") %>' /><%# getstr(DataBinder.Eval(Container.DataItem, "file_size")) %></ItemTemplate></asp:TemplateField>
 </Columns>
 </asp:GridView></td></tr>
 <tr id="tr_note" runat="server"><td><asp:Label ID="Label12" runat="server" Text="审批意见" /></td><td><asp:TextBox ID="tb_note" runat="server" TextMode="MultiLine" /></td></tr>
