@@ -65,9 +65,9 @@ namespace selraria.aspx.sys
 			{
 				//处理TR的显示格式
 				if (Page.Request.QueryString["FromPage"]=="frm_role_menu.aspx")
-					e.Item.Attributes.Add("onclick", "OnTRClick('dgrdRole','hdnItemIndex','hdnEditMode',parent.frames.rightFrame,'menu.aspx?FromPage=frm_role_menu.aspx&GROUPID=" + this.dgrdRole.DataKeys[e.Item.ItemIndex].ToString() + "')");
+					e.Item.Attributes.Add("onclick", "OnTRClick('dgrdRole','hdnItemIndex','hdnEditMode',parent.frames.rightFrame,'menu.aspx?FromPage=frm_role_menu.aspx&roleid=" + this.dgrdRole.DataKeys[e.Item.ItemIndex].ToString() + "&rolename=" + HttpUtility.UrlEncode(DataBinder.Eval(e.Item.DataItem, "info_name").ToString()) + "')");
 				else
-					e.Item.Attributes.Add("onclick", "OnTRClick('dgrdRole','hdnItemIndex','hdnEditMode',parent.frames.rightFrame,'RoleUsers.aspx?FromPage=frm_role_menu.aspx&GROUPID=" + this.dgrdRole.DataKeys[e.Item.ItemIndex].ToString() + "')");
+					e.Item.Attributes.Add("onclick", "OnTRClick('dgrdRole','hdnItemIndex','hdnEditMode',parent.frames.rightFrame,'roleusers.aspx?FromPage=frm_role_menu.aspx&roleid=" + this.dgrdRole.DataKeys[e.Item.ItemIndex].ToString() + "&rolename=" + HttpUtility.UrlEncode(DataBinder.Eval(e.Item.DataItem, "info_name").ToString()) + "')");
 				
 				((HtmlInputHidden) e.Item.Cells[0].Controls[1]).Value = (e.Item.ItemIndex + 1).ToString();
 			}

@@ -1,0 +1,30 @@
+<%@ Page Language="C#" Inherits="selraria.aspx.sys.menu" %>
+<%@ Register Src="~/modules/Pager.ascx" TagName="Pager" TagPrefix="uc1" %>
+<html>
+<head><title>角色权限</title>
+<script type="text/javascript">
+// 勾选框改动: 标记该行与整个表
+function chg(o) {
+    while (o.tagName != 'TR') o = o.parentNode;
+    o.querySelector('input[type=hidden]').value = '1';
+    document.getElementById('hdnDgChanged').value = '1';
+}
+</script></head>
+<body>
+<form id="Form1" runat="server">
+<asp:Label ID="lblGroupName" runat="server" /><br />
+<asp:Label ID="lblMenu" runat="server" Text="模块：" /><asp:DropDownList ID="ddlApp" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlApp_SelectedIndexChanged" />
+<asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" />
+<input type="hidden" id="hdnDgChanged" runat="server" />
+<asp:DataGrid ID="dgrdRight" runat="server" AutoGenerateColumns="false" AllowPaging="true" PagerStyle-Visible="false">
+<Columns>
+<asp:BoundColumn DataField="menu_name" HeaderText="菜单" />
+<asp:TemplateColumn><ItemTemplate><input type="hidden" id="hdnChanged" runat="server" /></ItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="修改"><ItemTemplate><asp:CheckBox ID="chkIsModify" runat="server" Checked='<%# Convert.ToString(Eval("if_modify")) == "1" %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="查询"><ItemTemplate><asp:CheckBox ID="chkIsQuery" runat="server" Checked='<%# Convert.ToString(Eval("if_query")) == "1" %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
+</Columns>
+</asp:DataGrid>
+<uc1:Pager ID="Pager1" runat="server" />
+</form>
+</body>
+</html>

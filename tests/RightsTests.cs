@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+[Collection("site")]
+public class RightsTests
+{
+    // A new employee (password "p1"), in the given role if any.
+    static string Person(int role = 0)
+    {
+        string id = "r" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Site.Exec("insert into t_system_person(per_id,per_name,dept_id,pwd) values(@p,@p,1,'p1')", ("@p", id));
+        if (role > 0) Site.Exec("insert into t_system_role_user(role_id,per_id) values(@r,@p)", ("@r", role), ("@p", id));
+        return id;
+    }
+
+    static string Menu(string perid) => Browser.Login(perid, "p1").Get("html/menu_data.aspx?method=getmenu");
+
+    // The address a list row opens in the other frame (its onclick).
+    static string RowLink(Browser b, string page, string key) =>
+        Regex.Match(WebUtility.HtmlDecode(b.Html), "'(" + page + "\\?[^']*" + key + "[^']*)'").Groups[1].Value;
+
+    // A rights grid row's boxes set and marked changed, as the page's chg() does.
+    static Dictionary<string, string> Tick(Browser b, string menuName, bool modify, bool query)
+    {
+        string tr = Regex.Match(b.Html, "<tr[^>]*>(?:(?!</tr>).)*?>" + menuName + "<.*?</tr>", RegexOptions.Singleline).Value;
+        string Name(string id) => Regex.Match(tr, "name=\"([^\"]*" + id + ")\"").Groups[1].Value;
+        return new() { [Name("hdnChanged")] = "1", [Name("chkIsModify")] = modify ? "on" : "", [Name("chkIsQuery")] = query ? "on" : "", ["hdnDgChanged"] = "1" };
+    }
+
+    [Fact]
+    public void RoleMembersGrowAndShrinkTheirMenu()
+    {
+        string p = Person();
+        Assert.DoesNotContain("请假申请", Menu(p));
+        var b = Browser.Login();
+        Assert.Contains("system_role.aspx", b.Get("aspx/sys/frm_role_user.aspx?menuId=13"));
+        b.Get("aspx/sys/system_role.aspx");
+        b.Get("aspx/sys/" + RowLink(b, "roleusers.aspx", "roleid=2&"));
+        Assert.Contains("部门经理", b.Html);
+        b.Post("btnQuery", new() { ["dropListChoosing"] = "p.per_id", ["txtChoosing"] = p });
+        Assert.Contains(">" + p + "<", b.Html);
+        Assert.DoesNotContain(">admin<", b.Html);
+        b.Post("btnAdd", new() { ["tbhSelectID"] = p });
+        Assert.Equal("操作成功!", b.Alert());
+        b.Post("btnSearch", new() { ["dropListChosen"] = "p.per_name", ["txtChosen"] = p });
+        Assert.Contains(">" + p + "<", b.Html);
+        Assert.Contains("请假申请", Menu(p));
+        b.Post("btnDelete", new() { ["hdnRecentKey"] = p });
+        Assert.Equal("删除成功!", b.Alert());
+        Assert.DoesNotContain("请假申请", Menu(p));
+    }
+
+    [Fact]
+    public void RoleRightsGiveAndTakeQueryAndModify()
+    {
+        string code = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Site.Exec("insert into t_system_baseinfo(info_type,info_code,info_name,sort_id) values('角色类型',@c,@c,9)", ("@c", code));
+        int role = Convert.ToInt32(Site.Scalar("select id from t_system_baseinfo where info_code=@c", ("@c", code)));
+        string p = Person(role);
+        var b = Browser.Login();
+        Assert.Contains("rightFrame", b.Get("aspx/sys/frm_role_menu.aspx?menuId=14"));
+        b.Get("aspx/sys/system_role.aspx?FromPage=frm_role_menu.aspx");
+        b.Get("aspx/sys/" + RowLink(b, "menu.aspx", "roleid=" + role + "&"));
+        Assert.Contains(code, b.Html);
+        b.Post("__EVENTTARGET=ddlApp", new() { ["ddlApp"] = "2" });
+        b.Post("btnSave", Tick(b, "请假申请", true, true));
+        Assert.Equal("保存成功!", b.Alert());
+        Assert.Contains("请假申请", Menu(p));
+        var e = Browser.Login(p, "p1");
+        e.Get("aspx/jq/holiday_apply_edit.aspx?menuId=21");
+        Assert.DoesNotMatch("name=\"btn_save\"[^>]*disabled", e.Html);
+        b.Post("btnSave", Tick(b, "请假申请", false, true));
+        e.Get("aspx/jq/holiday_apply_edit.aspx?menuId=21");
+        Assert.Matches("name=\"btn_save\"[^>]*disabled", e.Html);
+        b.Post("btnSave", Tick(b, "请假申请", false, false));
+        Assert.Equal(0, Convert.ToInt32(Site.Scalar("select if_query from t_system_role_right where role_id=@r and menu_id=21", ("@r", role))));
+        Assert.DoesNotContain("请假申请", Menu(p));
+    }
+
+    [Fact]
+    public void UserRightsShowAnEntryToThatUserAlone()
+    {
+        string p = Person(), other = Person();
+        var b = Browser.Login();
+        Assert.Contains("userlist.aspx", b.Get("aspx/sys/frm_user_right.aspx?menuId=15"));
+        b.Get("aspx/sys/userlist.aspx");
+        b.Post("btnSearch", new() { ["ddl_tj"] = "p.per_id", ["tb_value"] = p });
+        b.Get("aspx/sys/" + RowLink(b, "userright.aspx", "USERID=" + p));
+        b.Post("__EVENTTARGET=ddlApp", new() { ["ddlApp"] = "1" });
+        b.Post("btnSave", Tick(b, "人员导入", true, true));
+        Assert.Equal("保存成功!", b.Alert());
+        Assert.Contains("人员导入", Menu(p));
+        Assert.DoesNotContain("人员导入", Menu(other));
+    }
+
+    [Fact]
+    public void RenamedMenuEntryShowsInTheMenu()
+    {
+        string name = "m" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Site.Exec("insert into t_system_menu(menu_name,url,parent_id,sort_id) values(@n,'../aspx/changepassword.aspx',1,99)", ("@n", name));
+        int id = Convert.ToInt32(Site.Scalar("select id from t_system_menu where menu_name=@n", ("@n", name)));
+        Site.Exec("insert into t_system_role_right(role_id,menu_id,if_modify,if_query) values(1,@m,1,1)", ("@m", id));
+        var b = Browser.Login();
+        Assert.Contains("system_menu.aspx", b.Get("aspx/sys/frm_system_menu.aspx?menuId=16"));
+        Assert.Contains("system_menu_edit.aspx?id=" + id + "\"", b.Get("aspx/sys/system_menu.aspx"));
+        b.Get("aspx/sys/system_menu_edit.aspx?id=" + id);
+        Assert.Equal(name, b.Fields()["txt_menu_name"]);
+        b.Post("btnsave", new() { ["txt_menu_name"] = name + "新" });
+        Assert.Contains("parent.frames.system_menu.location='system_menu.aspx'", b.Html);
+        Assert.Contains(name + "新", b.Get("html/menu_data.aspx?method=getmenu"));
+    }
+
+    [Fact]
+    public void LookupValueAddedEditedInTheGridAndDeleted()
+    {
+        string code = "v" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        var b = Browser.Login();
+        Assert.Contains("baseinfo.aspx", b.Get("aspx/sys/frm_baseinfo.aspx?menuId=17"));
+        Assert.Contains("fieldinfo.aspx?typeId=" + Uri.EscapeDataString("婚姻状况"), b.Get("aspx/sys/baseinfo.aspx"));
+        b.Get("aspx/sys/fieldinfo.aspx?typeId=婚姻状况");
+        b.Post("Pager1$btn_add");
+        string url = Regex.Match(b.Html, "OpenModal\\('\\.\\./(ShowModal\\.aspx[^']*)'\\)").Groups[1].Value;
+        Assert.Contains("src=\"sys/fieldinfo_modify.aspx?id=&typeid=婚姻状况\"", b.Get("aspx/" + url));
+        b.Get("aspx/sys/fieldinfo_modify.aspx?id=&typeid=婚姻状况");
+        b.Post("btnsave", new() { ["tb_sort_id"] = "3", ["tb_info_code"] = code, ["tb_info_name"] = "离异" });
+        Assert.Equal("保存成功!", b.Alert());
+        string id = Site.Scalar("select id from t_system_baseinfo where info_type='婚姻状况' and info_code=@c", ("@c", code)).ToString();
+        b.Get("aspx/sys/fieldinfo.aspx?typeId=婚姻状况");
+        string box = Regex.Match(b.Html, "name=\"([^\"]*tb_info_name)\"[^>]*value=\"离异\"|value=\"离异\"[^>]*name=\"([^\"]*tb_info_name)\"").Value;
+        b.Post("btn_modify", new() { [Regex.Match(box, "name=\"([^\"]*)\"").Groups[1].Value] = "丧偶" });
+        Assert.Equal("全部更新成功!", b.Alert());
+        Assert.Equal("丧偶", Site.Scalar("select info_name from t_system_baseinfo where id=" + id));
+        b.Post("Pager1$btn_del", new() { ["hd"] = id });
+        Assert.Equal("删除成功!", b.Alert());
+        Assert.Contains("parent.frames.base.location='baseinfo.aspx'", b.Html);
+        Assert.Null(Site.Scalar("select id from t_system_baseinfo where id=" + id));
+    }
+
+    [Fact]
+    public void Refusals()
+    {
+        var b = Browser.Login();
+        // No role chosen yet: both right-hand pages ask for one.
+        Assert.Contains("请从左边列表选择角色", b.Get("aspx/sys/roleusers.aspx"));
+        Assert.Contains("请从左边列表选择角色", b.Get("aspx/sys/menu.aspx"));
+        Assert.Contains("请从左边列表选择人员", b.Get("aspx/sys/userright.aspx"));
+        // Nobody ticked, or no search text.
+        b.Get("aspx/sys/roleusers.aspx?roleid=2&rolename=x");
+        b.Post("btnAdd");
+        Assert.Equal("请选择人员!", b.Alert());
+        b.Post("btnDelete");
+        Assert.Equal("请选择人员!", b.Alert());
+        b.Post("btnSearch", new() { ["txtChosen"] = "" });
+        Assert.Equal("请输入条件!", b.Alert());
+        // The system rows (low ids) are shown disabled and are neither saved nor deleted.
+        b.Get("aspx/sys/fieldinfo.aspx?typeId=角色类型");
+        var m = Regex.Match(b.Html, "<input[^>]*name=\"([^\"]*tb_info_name)\"[^>]*value=\"系统管理员\"[^>]*>");
+        Assert.Contains("disabled", m.Value);
+        b.Post("btn_modify", new() { [m.Groups[1].Value] = "改名" });
+        b.Post("Pager1$btn_del", new() { ["hd"] = "1" });
+        b.Get("aspx/sys/fieldinfo_modify.aspx?id=1");
+        b.Post("btnsave", new() { ["tb_info_name"] = "改名" });
+        Assert.Equal("系统管理员", Site.Scalar("select info_name from t_system_baseinfo where id=1"));
+        b.Get("aspx/sys/fieldinfo.aspx?typeId=角色类型");
+        b.Post("Pager1$btn_modify");
+        Assert.Equal("请选择一条记录!", b.Alert());
+    }
+}
