@@ -77,7 +77,6 @@ namespace selraria.aspx.jq
             }
             string working_date = "";
             int jl_age = 0;
-            double jq_days = 0.0;
             string s_date = SqlText(nian) + "-01-01";
             string e_date = SqlText(nian) + "-12-31";
 
@@ -100,6 +99,7 @@ namespace selraria.aspx.jq
                     working_date = mydr["work_time"].ToString().Substring(0, 4);
                 }
                 per_id = mydr["per_id"].ToString();
+                double jq_days = 0.0;
                 jl_age = int.Parse(nian) - int.Parse(working_date);
                 for (int i = 0; i < tolist.Count; i++)
                 {

@@ -65,17 +65,19 @@ namespace selraria.aspx.jq
                 {
                     str_connExcel = "Provider = Microsoft.ACE.OLEDB.12.0 ; Data Source ='" + upFileName + "';Extended Properties='Excel 12.0;HDR=Yes;IMEX=1'";
                 }
-                System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(str_connExcel);
+                ExcelDataReader.IExcelDataReader conn;
                 try
                 {
-                    conn.Open();
+                    conn = ExcelDataReader.ExcelReaderFactory.CreateReader(System.IO.File.OpenRead(upFileName));
                 }
                 catch
                 {
                     ShowMessage("1、请另存文件为标准Excel2003格式 2、请检查电脑中是否安装Excel2003或2007");
                     return;
                 }
-                DataTable dt_excelSheetName = conn.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
+                DataTable dt_excelSheetName = new DataTable();
+                dt_excelSheetName.Columns.Add("TABLE_NAME");
+                dt_excelSheetName.Rows.Add(conn.Name + "$");
                 conn.Close();
                 
                 
@@ -88,13 +90,17 @@ namespace selraria.aspx.jq
                 string str_sql = "select * from [Sheet1$]";
                 //初始化适配器
 
-                System.Data.OleDb.OleDbDataAdapter excel_adapter = new System.Data.OleDb.OleDbDataAdapter(str_sql, conn);
+                ExcelDataReader.IExcelDataReader excel_adapter = ExcelDataReader.ExcelReaderFactory.CreateReader(System.IO.File.OpenRead(upFileName));
                 DataSet dt_excelContent = new DataSet();
 
                 //在try里检查导入的文件格式 try内检查是否发生异常 因为初始化适配器的时候不会检查格式的正确性
                 try
                 {
-                    excel_adapter.Fill(dt_excelContent);
+                    DataTable dt_sheet = dt_excelContent.Tables.Add();
+                    excel_adapter.Read(); //首行为列名(HDR=Yes)
+                    for (int c = 0; c < excel_adapter.FieldCount; c++) dt_sheet.Columns.Add();
+                    while (excel_adapter.Read()) { object[] v = new object[excel_adapter.FieldCount]; excel_adapter.GetValues(v); dt_sheet.Rows.Add(v); }
+                    excel_adapter.Close();
                 }
                 catch (Exception ex)
                 {
@@ -163,7 +169,7 @@ namespace selraria.aspx.jq
                                     case 3:
                                         baseinfo = val;
                                         int sn = 0;
-                                        string sqlbase = "select id from t_system_baseinfo where info_name=@info_name";
+                                        string sqlbase = "select id from t_holiday_set where hd_name=@info_name";
 
                                         DataTable dtbase = con.getdatatable(sqlbase, "a", new SqlParameter("@info_name", baseinfo));
                                         if (dtbase.Rows.Count > 0)
