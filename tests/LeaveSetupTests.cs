@@ -144,7 +144,7 @@ public class LeaveSetupTests
     public void AnnualLeaveFollowsEachPersonsBracket()
     {
         string p = "nx" + U();
-        Person(p + "a", "2028-03-01"); Person(p + "b", "2016-05-01"); Person(p + "c", "2031-02-01");
+        Person(p + "a", "2028-03-01"); Person(p + "b", "2016-05-01"); Person(p + "c", "2032-02-01");
         var b = Browser.Login();
         Assert.StartsWith("{\"type\":\"success\"", b.Get("aspx/jq/holiday.aspx?method=nxj&nian=2031"));
         double Days(string id) => Convert.ToDouble(Site.Scalar("select hd_days from t_person_holiday where nian='2031' and per_id=@p and hd_id=" + HdId("年休假"), ("@p", id)));
