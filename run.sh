@@ -11,7 +11,7 @@ if [ "$1" = stop ]; then stop; exit 0; fi
 stop
 dotnet build -v q -nologo stubs/sqlserver -o "$ROOT/stubs/sqlserver/bin/out" >/dev/null
 dotnet build -v q -nologo src >/dev/null
-mkdir -p "$DATA/mailbox" "$DATA/www" "$DATA/tmp" src/upfile src/BAK
+mkdir -p "$DATA/www" "$DATA/tmp" src/upfile src/BAK
 ln -sfn "$ROOT/src" "$DATA/www/app"
 started() { for i in $(seq 1 60); do (exec 3<>/dev/tcp/127.0.0.1/"$1") 2>/dev/null && return 0; sleep 0.5; done; echo "port $1 did not open" >&2; exit 1; }
 nohup dotnet stubs/sqlserver/bin/out/sqlserver.dll 14330 "$DATA/selraria.db" db/schema.sql db/procedures.sql db/seed.sql >"$DATA/sqlserver.log" 2>&1 &
