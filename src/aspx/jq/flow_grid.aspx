@@ -13,11 +13,11 @@
 <asp:GridView ID="gdv" runat="server" AutoGenerateColumns="false" AllowSorting="true" OnSorting="dgv_Sorting" OnRowDataBound="gdv_RowDataBound">
 <Columns>
 <asp:BoundField DataField="id" HeaderText="编号" SortExpression="id" />
-<asp:TemplateField HeaderText="排序号" SortExpression="sort_id"><ItemTemplate><asp:HiddenField ID="id" runat="server" Value='<%# Eval("id") %>' /><asp:TextBox ID="tb_sort_id" runat="server" Text='<%# Eval("sort_id") %>' /></ItemTemplate></asp:TemplateField>
-<asp:TemplateField HeaderText="角色" SortExpression="cur_role"><ItemTemplate><asp:HiddenField ID="hd_cur_role" runat="server" Value='<%# Eval("cur_role") %>' /><asp:DropDownList ID="ddl_cur_role" runat="server" /></ItemTemplate></asp:TemplateField>
-<asp:TemplateField HeaderText="审批状态" SortExpression="cur_approve_state"><ItemTemplate><asp:HiddenField ID="hd_cur_approve_state" runat="server" Value='<%# Eval("cur_approve_state") %>' /><asp:DropDownList ID="ddl_cur_approve_state" runat="server" /></ItemTemplate></asp:TemplateField>
-<asp:TemplateField HeaderText="下一步" SortExpression="next_id"><ItemTemplate><asp:TextBox ID="tb_next_id" runat="server" Text='<%# Eval("next_id") %>' /></ItemTemplate></asp:TemplateField>
-<asp:TemplateField HeaderText="条件" SortExpression="condition"><ItemTemplate><asp:TextBox ID="tb_condition" runat="server" Text='<%# Eval("condition") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="排序号" SortExpression="sort_id"><ItemTemplate><asp:HiddenField ID="id" runat="server" Value='<%# DataBinder.Eval(Container.DataItem, "id") %>' /><asp:TextBox ID="tb_sort_id" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "sort_id") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="角色" SortExpression="cur_role"><ItemTemplate><asp:HiddenField ID="hd_cur_role" runat="server" Value='<%# DataBinder.Eval(Container.DataItem, "cur_role") %>' /><asp:DropDownList ID="ddl_cur_role" runat="server" /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="审批状态" SortExpression="cur_approve_state"><ItemTemplate><asp:HiddenField ID="hd_cur_approve_state" runat="server" Value='<%# DataBinder.Eval(Container.DataItem, "cur_approve_state") %>' /><asp:DropDownList ID="ddl_cur_approve_state" runat="server" /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="下一步" SortExpression="next_id"><ItemTemplate><asp:TextBox ID="tb_next_id" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "next_id") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="条件" SortExpression="condition"><ItemTemplate><asp:TextBox ID="tb_condition" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "condition") %>' /></ItemTemplate></asp:TemplateField>
 </Columns>
 </asp:GridView>
 </form>
