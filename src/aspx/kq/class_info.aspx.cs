@@ -5,6 +5,7 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
+using System.Data.SqlClient;
 
 
 namespace selraria.aspx.kq
@@ -214,6 +215,31 @@ namespace selraria.aspx.kq
 
 		protected void btnSave_Click(object sender, System.EventArgs e)
 		{
+			//保存为该日期的时间配置(t_kq_class_exc)，show()据此显示
+			if (!Page.IsValid) return;
+			string class_id=Page.Request.Params["class_id"];
+			string d=Page.Request.Params["date1"];
+			string tp=rdbtn2.Checked?"1":"0";
+			sql="delete from t_kq_class_exc where class_id=@class_id and exc_date=@exc_date "+
+				"insert into t_kq_class_exc(class_id,exc_date,on_type,on_s_time,on_e_time,off_type,off_s_time,off_e_time,on_time,off_time,on_type1,off_type1,on_time1,off_time1,on_s_time1,on_e_time1,off_s_time1,off_e_time1,card_type) "+
+				"values(@class_id,@exc_date,@on_type,@on_s_time,@on_e_time,@off_type,@off_s_time,@off_e_time,@on_time,@off_time,@on_type1,@off_type1,@on_time1,@off_time1,@on_s_time1,@on_e_time1,@off_s_time1,@off_e_time1,@card_type)";
+			try
+			{
+				con.executesql(sql,new SqlParameter("@class_id",int.Parse(class_id)),new SqlParameter("@exc_date",Convert.ToDateTime(d)),
+					new SqlParameter("@on_type",int.Parse(ddl_on_type.SelectedValue)),new SqlParameter("@on_s_time",tb_on_s_time.Text),new SqlParameter("@on_e_time",tb_on_e_time.Text),
+					new SqlParameter("@off_type",int.Parse(ddl_off_type.SelectedValue)),new SqlParameter("@off_s_time",tb_off_s_time.Text),new SqlParameter("@off_e_time",tb_off_e_time.Text),
+					new SqlParameter("@on_time",tb_on_time.Text),new SqlParameter("@off_time",tb_off_time.Text),
+					new SqlParameter("@on_type1",int.Parse(ddl_on_type1.SelectedValue)),new SqlParameter("@off_type1",int.Parse(ddl_off_type1.SelectedValue)),
+					new SqlParameter("@on_time1",tb_on_time1.Text),new SqlParameter("@off_time1",tb_off_time1.Text),
+					new SqlParameter("@on_s_time1",tb_on_s_time1.Text),new SqlParameter("@on_e_time1",tb_on_e_time1.Text),
+					new SqlParameter("@off_s_time1",tb_off_s_time1.Text),new SqlParameter("@off_e_time1",tb_off_e_time1.Text),
+					new SqlParameter("@card_type",int.Parse(tp)));
+				ShowMessage("保存成功!");
+			}
+			catch
+			{
+				ShowMessage("保存失败!");
+			}
 		}
 
 	}

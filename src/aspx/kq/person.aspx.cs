@@ -286,6 +286,7 @@ namespace selraria.aspx.kq
             gdv.DataSource = dv;
             gdv.DataKeyNames = new string[] { "id" };
             gdv.DataBind();
+            this.Context.Cache.Insert(per.Userid, dv, null, DateTime.Now.AddMinutes(20), TimeSpan.Zero);
         }
 
         private bool isSearchField(string field)
@@ -328,7 +329,7 @@ namespace selraria.aspx.kq
 
         protected void btn_export_Click(object sender, EventArgs e)
         {
-
+            Response.Redirect("../ExpExcel.aspx?Tit=人员信息",true);
         }
 
         /// <summary>

@@ -1,0 +1,7 @@
+<%@ Page Language="C#" Inherits="selraria.aspx.kq.frm_dept_arrangeclass" %>
+<html>
+<head><title>部门排班</title></head>
+<frameset cols="*">
+<frame name="person" src="person.aspx" />
+</frameset>
+</html>

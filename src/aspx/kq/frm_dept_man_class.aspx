@@ -1,0 +1,7 @@
+<%@ Page Language="C#" Inherits="selraria.aspx.kq.frm_dept_man_class" %>
+<html>
+<head><title>部门人员班次</title></head>
+<frameset cols="*">
+<frame name="person" src="person.aspx" />
+</frameset>
+</html>
