@@ -21,7 +21,7 @@ public class Site : IDisposable
     public readonly string Data = Path.Combine(Path.GetTempPath(), "selraria-test-" + Guid.NewGuid().ToString("N"));
 
     public Site() { Run(""); }
-    public void Dispose() { Run("stop"); }
+    public void Dispose() { Run("stop"); Directory.Delete(Data, true); }
 
     static string FindRepo()
     {
@@ -55,6 +55,13 @@ public class Site : IDisposable
         using var cmd = new SqlCommand(sql, con);
         foreach (var (n, v) in pars) cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
         return cmd.ExecuteScalar();
+    }
+
+    /// <summary>Adds a person in department 1 with the role of the given code (system, manager, common).</summary>
+    public static void AddPerson(string perid, string name, string role = "common", string pwd = "1")
+    {
+        Exec("insert into t_system_person(per_id,per_name,dept_id,pwd,manager_dept_id,manager_per_id) values(@p,@n,1,@w,'','')", ("@p", perid), ("@n", name), ("@w", pwd));
+        Exec("insert into t_system_role_user(role_id,per_id) select id,@p from t_system_baseinfo where info_type='角色类型' and info_code=@r", ("@p", perid), ("@r", role));
     }
 
     public static void Exec(string sql, params (string, object)[] pars)
