@@ -7,6 +7,7 @@ public class LoginTests
     [Fact]
     public void AdminLogsInAndLandsOnTheMainFrame()
     {
+        Assert.Contains((string)Site.Scalar("select content from t_system_info"), new Browser().Get("default.aspx"));
         var b = Browser.Login();
         Assert.Contains("欢迎您，管理员!", b.Get("html/menu_data.aspx?method=getuser"));
     }
