@@ -247,6 +247,24 @@ namespace selraria.aspx.tj
 
         protected void btn_sum_Click(object sender, EventArgs e)
         {
+            // 所选月份审批完毕的天数按人员、假期类型写入 t_holiday_tj, 表中没有的假期类型列先加上
+            string ym = txtsdate.Value;
+            string cols = "", sums = "";
+            DataTable cur = con.getdatatable("select * from t_holiday_tj where 1=0", "b");
+            DataTable dt = con.getdatatable("select id,info_code from t_holiday_set where info_code<>'' and info_code is not null", "a");
+            SqlParameter[] pars = new SqlParameter[dt.Rows.Count + 1];
+            pars[0] = new SqlParameter("@ym", ym);
+            for (int i = 0; i < dt.Rows.Count; i++)
+            {
+                string code = dt.Rows[i]["info_code"].ToString();
+                if (!cur.Columns.Contains(code)) con.executesql("alter table t_holiday_tj add " + code + " numeric(18,2)");
+                cols = cols + "," + code;
+                sums = sums + ",sum(case when hd_id=@h" + i + " then (case hd_cancel when 0 then approve_days when 1 then real_days end) else 0 end)";
+                pars[i + 1] = new SqlParameter("@h" + i, dt.Rows[i]["id"]);
+            }
+            con.executesql("delete from t_holiday_tj where ym=@ym", new SqlParameter("@ym", ym));
+            con.executesql("insert into t_holiday_tj(per_id,ym" + cols + ") select per_id,@ym" + sums + " from t_holiday_apply where approve_state=3 and convert(varchar(7),s_date,121)=@ym group by per_id", pars);
+            this.ShowMessage("统计完成!");
         }
 
         protected void btn_exp_all_Click(object sender, EventArgs e)
