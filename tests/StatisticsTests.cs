@@ -149,7 +149,7 @@ public class StatisticsTests
         Assert.Contains($"Ondbclk('tj/holiday_year_record.aspx','{p}')", WebUtility.HtmlDecode(b.Html));
 
         b.Get($"aspx/tj/holiday_year_record.aspx?perid={p}&date1=2029");
-        Assert.Equal(3, Regex.Matches(b.Html, "月..假" + u).Count);
+        Assert.Equal(3, Regex.Matches(b.Html, "月.假" + u).Count);
     }
 
     [Fact]
