@@ -260,6 +260,10 @@ class Batch
                     break;
                 }
             case "alter" when w1 == "database": break;
+            case "alter" when w1 == "table": // alter table t add c type (tj/leave_month's tally)
+                E.Query("alter table " + Text(a + 2, b));
+                E.SchemaChanged();
+                break;
             case "kill": break;
             case "create":
                 if (w1 == "table") CreateTable(a, b);
