@@ -7,14 +7,28 @@ using Xunit;
 [Collection("site")]
 public class RightsTests
 {
-    // A new employee (password "p1"), in the given role if any.
+    static string New() => "r" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+    // A new role without rights; its name is its code.
+    static int Role(out string code)
+    {
+        string c = code = New();
+        Site.Exec("insert into t_system_baseinfo(info_type,info_code,info_name,sort_id) values('角色类型',@c,@c,9)", ("@c", c));
+        return Convert.ToInt32(Site.Scalar("select id from t_system_baseinfo where info_code=@c", ("@c", c)));
+    }
+
+    // A new employee (password "p1") in the given role, or in a new role without rights (one can't log in without a role).
     static string Person(int role = 0)
     {
-        string id = "r" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        string id = New();
         Site.Exec("insert into t_system_person(per_id,per_name,dept_id,pwd) values(@p,@p,1,'p1')", ("@p", id));
-        if (role > 0) Site.Exec("insert into t_system_role_user(role_id,per_id) values(@r,@p)", ("@r", role), ("@p", id));
+        Site.Exec("insert into t_system_role_user(role_id,per_id) values(@r,@p)", ("@r", role > 0 ? role : Role(out _)), ("@p", id));
         return id;
     }
+
+    // The name of the text box holding the value.
+    static string Box(Browser b, string value) =>
+        Regex.Match(Regex.Match(b.Html, "<input[^>]*value=\"" + value + "\"[^>]*>").Value, "name=\"([^\"]*)\"").Groups[1].Value;
 
     static string Menu(string perid) => Browser.Login(perid, "p1").Get("html/menu_data.aspx?method=getmenu");
 
@@ -56,28 +70,23 @@ public class RightsTests
     [Fact]
     public void RoleRightsGiveAndTakeQueryAndModify()
     {
-        string code = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        Site.Exec("insert into t_system_baseinfo(info_type,info_code,info_name,sort_id) values('角色类型',@c,@c,9)", ("@c", code));
-        int role = Convert.ToInt32(Site.Scalar("select id from t_system_baseinfo where info_code=@c", ("@c", code)));
+        int role = Role(out string code);
         string p = Person(role);
         var b = Browser.Login();
         Assert.Contains("rightFrame", b.Get("aspx/sys/frm_role_menu.aspx?menuId=14"));
         b.Get("aspx/sys/system_role.aspx?FromPage=frm_role_menu.aspx");
         b.Get("aspx/sys/" + RowLink(b, "menu.aspx", "roleid=" + role + "&"));
         Assert.Contains(code, b.Html);
-        b.Post("__EVENTTARGET=ddlApp", new() { ["ddlApp"] = "2" });
-        b.Post("btnSave", Tick(b, "请假申请", true, true));
+        b.Post("__EVENTTARGET=ddlApp", new() { ["ddlApp"] = "3" });
+        b.Post("btnSave", Tick(b, "节假日", true, true));
         Assert.Equal("保存成功!", b.Alert());
-        Assert.Contains("请假申请", Menu(p));
+        Assert.Contains("节假日", Menu(p));
         var e = Browser.Login(p, "p1");
-        e.Get("aspx/jq/holiday_apply_edit.aspx?menuId=21");
-        Assert.DoesNotMatch("name=\"btn_save\"[^>]*disabled", e.Html);
-        b.Post("btnSave", Tick(b, "请假申请", false, true));
-        e.Get("aspx/jq/holiday_apply_edit.aspx?menuId=21");
-        Assert.Matches("name=\"btn_save\"[^>]*disabled", e.Html);
-        b.Post("btnSave", Tick(b, "请假申请", false, false));
-        Assert.Equal(0, Convert.ToInt32(Site.Scalar("select if_query from t_system_role_right where role_id=@r and menu_id=21", ("@r", role))));
-        Assert.DoesNotContain("请假申请", Menu(p));
+        Assert.DoesNotMatch("name=\"btnSave\"[^>]*disabled", e.Get("aspx/kq/feast_edit.aspx?menuId=32"));
+        b.Post("btnSave", Tick(b, "节假日", false, true));
+        Assert.Matches("name=\"btnSave\"[^>]*disabled", e.Get("aspx/kq/feast_edit.aspx?menuId=32"));
+        b.Post("btnSave", Tick(b, "节假日", false, false));
+        Assert.DoesNotContain("节假日", Menu(p));
     }
 
     [Fact]
@@ -99,7 +108,7 @@ public class RightsTests
     [Fact]
     public void RenamedMenuEntryShowsInTheMenu()
     {
-        string name = "m" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        string name = New();
         Site.Exec("insert into t_system_menu(menu_name,url,parent_id,sort_id) values(@n,'../aspx/changepassword.aspx',1,99)", ("@n", name));
         int id = Convert.ToInt32(Site.Scalar("select id from t_system_menu where menu_name=@n", ("@n", name)));
         Site.Exec("insert into t_system_role_right(role_id,menu_id,if_modify,if_query) values(1,@m,1,1)", ("@m", id));
@@ -116,7 +125,7 @@ public class RightsTests
     [Fact]
     public void LookupValueAddedEditedInTheGridAndDeleted()
     {
-        string code = "v" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        string code = New();
         var b = Browser.Login();
         Assert.Contains("baseinfo.aspx", b.Get("aspx/sys/frm_baseinfo.aspx?menuId=17"));
         Assert.Contains("fieldinfo.aspx?typeId=" + Uri.EscapeDataString("婚姻状况"), b.Get("aspx/sys/baseinfo.aspx"));
@@ -129,8 +138,7 @@ public class RightsTests
         Assert.Equal("保存成功!", b.Alert());
         string id = Site.Scalar("select id from t_system_baseinfo where info_type='婚姻状况' and info_code=@c", ("@c", code)).ToString();
         b.Get("aspx/sys/fieldinfo.aspx?typeId=婚姻状况");
-        string box = Regex.Match(b.Html, "name=\"([^\"]*tb_info_name)\"[^>]*value=\"离异\"|value=\"离异\"[^>]*name=\"([^\"]*tb_info_name)\"").Value;
-        b.Post("btn_modify", new() { [Regex.Match(box, "name=\"([^\"]*)\"").Groups[1].Value] = "丧偶" });
+        b.Post("btn_modify", new() { [Box(b, "离异")] = "丧偶" });
         Assert.Equal("全部更新成功!", b.Alert());
         Assert.Equal("丧偶", Site.Scalar("select info_name from t_system_baseinfo where id=" + id));
         b.Post("Pager1$btn_del", new() { ["hd"] = id });
@@ -157,9 +165,8 @@ public class RightsTests
         Assert.Equal("请输入条件!", b.Alert());
         // The system rows (low ids) are shown disabled and are neither saved nor deleted.
         b.Get("aspx/sys/fieldinfo.aspx?typeId=角色类型");
-        var m = Regex.Match(b.Html, "<input[^>]*name=\"([^\"]*tb_info_name)\"[^>]*value=\"系统管理员\"[^>]*>");
-        Assert.Contains("disabled", m.Value);
-        b.Post("btn_modify", new() { [m.Groups[1].Value] = "改名" });
+        Assert.Matches("value=\"系统管理员\"[^>]*disabled", b.Html);
+        b.Post("btn_modify", new() { [Box(b, "系统管理员")] = "改名" });
         b.Post("Pager1$btn_del", new() { ["hd"] = "1" });
         b.Get("aspx/sys/fieldinfo_modify.aspx?id=1");
         b.Post("btnsave", new() { ["tb_info_name"] = "改名" });

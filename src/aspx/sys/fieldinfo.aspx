@@ -15,10 +15,10 @@
 <asp:GridView ID="gdv" runat="server" AutoGenerateColumns="false" AllowPaging="true" PagerSettings-Visible="false" AllowSorting="true" OnSorting="gdv_Sorting" OnRowDataBound="gdv_RowDataBound">
 <Columns>
 <asp:BoundField HeaderText="序号" />
-<asp:TemplateField HeaderText="排序" SortExpression="sort_id"><ItemTemplate><asp:HiddenField ID="id" runat="server" Value='<%# Eval("id") %>' /><asp:TextBox ID="tb_sort_id" runat="server" Text='<%# Eval("sort_id") %>' /></ItemTemplate></asp:TemplateField>
-<asp:TemplateField HeaderText="代码" SortExpression="info_code"><ItemTemplate><asp:TextBox ID="tb_info_code" runat="server" Text='<%# Eval("info_code") %>' /></ItemTemplate></asp:TemplateField>
-<asp:TemplateField HeaderText="名称" SortExpression="info_name"><ItemTemplate><asp:TextBox ID="tb_info_name" runat="server" Text='<%# Eval("info_name") %>' /></ItemTemplate></asp:TemplateField>
-<asp:TemplateField HeaderText="说明" SortExpression="info_desc"><ItemTemplate><asp:TextBox ID="tb_info_desc" runat="server" Text='<%# Eval("info_desc") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="排序" SortExpression="sort_id"><ItemTemplate><asp:HiddenField ID="id" runat="server" Value='<%# DataBinder.Eval(Container.DataItem, "id") %>' /><asp:TextBox ID="tb_sort_id" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "sort_id") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="代码" SortExpression="info_code"><ItemTemplate><asp:TextBox ID="tb_info_code" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "info_code") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="名称" SortExpression="info_name"><ItemTemplate><asp:TextBox ID="tb_info_name" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "info_name") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField HeaderText="说明" SortExpression="info_desc"><ItemTemplate><asp:TextBox ID="tb_info_desc" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "info_desc") %>' /></ItemTemplate></asp:TemplateField>
 </Columns>
 </asp:GridView>
 <uc1:Pager ID="Pager1" runat="server" />

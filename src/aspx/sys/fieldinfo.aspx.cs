@@ -127,7 +127,7 @@ namespace selraria.aspx.sys
 			if(Pager1.msg == "add") 
 			{
 				string id = "";
-				url="../showModal.aspx?url=sys/fieldinfo_modify.aspx?id="+ id + "~typeid=" + type_id ;
+				url="../ShowModal.aspx?url=sys/fieldinfo_modify.aspx?id="+ id + "~typeid=" + type_id ;
 			} 
 			else if (Pager1.msg=="del")
 			{
@@ -152,7 +152,7 @@ namespace selraria.aspx.sys
 				}
 				else
 				{
-					url="../showModal.aspx?url=sys/fieldinfo_modify.aspx?id="+str;
+					url="../ShowModal.aspx?url=sys/fieldinfo_modify.aspx?id="+str;
 					hd.Value="";
 				}
 			}

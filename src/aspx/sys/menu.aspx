@@ -20,8 +20,8 @@ function chg(o) {
 <Columns>
 <asp:BoundColumn DataField="menu_name" HeaderText="菜单" />
 <asp:TemplateColumn><ItemTemplate><input type="hidden" id="hdnChanged" runat="server" /></ItemTemplate></asp:TemplateColumn>
-<asp:TemplateColumn HeaderText="修改"><ItemTemplate><asp:CheckBox ID="chkIsModify" runat="server" Checked='<%# Convert.ToString(Eval("if_modify")) == "1" %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
-<asp:TemplateColumn HeaderText="查询"><ItemTemplate><asp:CheckBox ID="chkIsQuery" runat="server" Checked='<%# Convert.ToString(Eval("if_query")) == "1" %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="修改"><ItemTemplate><asp:CheckBox ID="chkIsModify" runat="server" Checked='<%# Convert.ToString(DataBinder.Eval(Container.DataItem, "if_modify")) == "1" %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="查询"><ItemTemplate><asp:CheckBox ID="chkIsQuery" runat="server" Checked='<%# Convert.ToString(DataBinder.Eval(Container.DataItem, "if_query")) == "1" %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
 </Columns>
 </asp:DataGrid>
 <uc1:Pager ID="Pager1" runat="server" />

@@ -20,7 +20,7 @@ function sel(c, h) {
 <asp:Button ID="btnDelete" runat="server" Text="删除" OnClick="btnDelete_Click" />
 <asp:GridView ID="gv_groupuser" runat="server" AutoGenerateColumns="false" AllowPaging="true" PagerSettings-Visible="false" AllowSorting="true" OnSorting="gv_groupuser_Sorting">
 <Columns>
-<asp:TemplateField><ItemTemplate><input type="checkbox" value="<%# Eval("per_id") %>" onclick="sel(this,'hdnRecentKey')" /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField><ItemTemplate><input type="checkbox" value="<%# DataBinder.Eval(Container.DataItem, "per_id") %>" onclick="sel(this,'hdnRecentKey')" /></ItemTemplate></asp:TemplateField>
 <asp:BoundField DataField="per_id" HeaderText="工号" SortExpression="per_id" />
 <asp:BoundField DataField="per_name" HeaderText="姓名" SortExpression="per_name" />
 <asp:BoundField DataField="dept_name" HeaderText="部门" SortExpression="dept_name" />
@@ -34,7 +34,7 @@ function sel(c, h) {
 <asp:Button ID="btnAdd" runat="server" Text="添加" OnClick="btnAdd_Click" />
 <asp:GridView ID="gv_otheruser" runat="server" AutoGenerateColumns="false" AllowPaging="true" PagerSettings-Visible="false" AllowSorting="true" OnSorting="gv_otheruser_Sorting">
 <Columns>
-<asp:TemplateField><ItemTemplate><input type="checkbox" value="<%# Eval("per_id") %>" onclick="sel(this,'tbhSelectID')" /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField><ItemTemplate><input type="checkbox" value="<%# DataBinder.Eval(Container.DataItem, "per_id") %>" onclick="sel(this,'tbhSelectID')" /></ItemTemplate></asp:TemplateField>
 <asp:BoundField DataField="per_id" HeaderText="工号" SortExpression="per_id" />
 <asp:BoundField DataField="per_name" HeaderText="姓名" SortExpression="per_name" />
 <asp:BoundField DataField="dept_name" HeaderText="部门" SortExpression="dept_name" />

@@ -6,7 +6,7 @@
 <input type="hidden" id="hdnItemIndex" runat="server" /><input type="hidden" id="hdnEditMode" runat="server" />
 <asp:DataGrid ID="dgrdRole" runat="server" AutoGenerateColumns="false">
 <Columns>
-<asp:TemplateColumn HeaderText="角色"><ItemTemplate><%# Eval("info_name") %><input type="hidden" id="hdnNo" runat="server" /></ItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="角色"><ItemTemplate><%# DataBinder.Eval(Container.DataItem, "info_name") %><input type="hidden" id="hdnNo" runat="server" /></ItemTemplate></asp:TemplateColumn>
 <asp:BoundColumn DataField="info_code" HeaderText="代码" />
 </Columns>
 </asp:DataGrid>

@@ -23,8 +23,8 @@ function chg(o) {
 <Columns>
 <asp:BoundColumn DataField="menu_name" HeaderText="菜单" />
 <asp:TemplateColumn><ItemTemplate><input type="hidden" id="hdnChanged" runat="server" /></ItemTemplate></asp:TemplateColumn>
-<asp:TemplateColumn HeaderText="修改"><ItemTemplate><asp:CheckBox ID="chkIsModify" runat="server" Checked='<%# if_check(Eval("if_modify")) %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
-<asp:TemplateColumn HeaderText="查询"><ItemTemplate><asp:CheckBox ID="chkIsQuery" runat="server" Checked='<%# if_check(Eval("if_query")) %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="修改"><ItemTemplate><asp:CheckBox ID="chkIsModify" runat="server" Checked='<%# if_check(DataBinder.Eval(Container.DataItem, "if_modify")) %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
+<asp:TemplateColumn HeaderText="查询"><ItemTemplate><asp:CheckBox ID="chkIsQuery" runat="server" Checked='<%# if_check(DataBinder.Eval(Container.DataItem, "if_query")) %>' onclick="chg(this)" /></ItemTemplate></asp:TemplateColumn>
 </Columns>
 </asp:DataGrid>
 <uc1:Pager ID="Pager1" runat="server" />
