@@ -211,10 +211,11 @@ namespace selraria.aspx.sys
 
             string strCpu = null;
 
-            ManagementClass myCpu = new ManagementClass("Win32_Processor");
+            ManagementClass myCpu = null;
 
             try
             {
+                myCpu = new ManagementClass("Win32_Processor");//Mono 的构造函数即抛出异常,须在 try 内才能取得下面的替代值
                 ManagementObjectCollection myCpuConnection = myCpu.GetInstances();
                 foreach (ManagementObject myObject in myCpuConnection)
                 {
@@ -229,7 +230,7 @@ namespace selraria.aspx.sys
             }
             finally
             {
-                myCpu.Dispose();
+                if (myCpu != null) myCpu.Dispose();
             }
 
             return strCpu;
