@@ -71,10 +71,10 @@ public class SystemTests
     {
         Site.Exec("insert into t_holiday_apply(per_id,apply_date) values('sysset_p','2001-01-01') insert into t_holiday_apply(per_id,apply_date) values('sysset_p','2001-03-01')");
         var b = Open("system_set.aspx");
-        b.Post("btn_ok", new() { ["tb_list$3"] = "on", ["rb"] = "rb2", ["txt_e_date"] = "" });
+        b.Post("btn_ok", new() { ["tb_list$3"] = "t_holiday_apply", ["rb"] = "rb2", ["txt_e_date"] = "" });
         Assert.Equal("日期不能为空!", b.Alert());
         Assert.Equal(2, Count("t_holiday_apply where per_id='sysset_p'"));
-        b.Post("btn_ok", new() { ["tb_list$3"] = "on", ["rb"] = "rb2", ["txt_e_date"] = "2001-02-01" });
+        b.Post("btn_ok", new() { ["tb_list$3"] = "t_holiday_apply", ["rb"] = "rb2", ["txt_e_date"] = "2001-02-01" });
         Assert.Equal("完成!", b.Alert());
         Assert.Equal("2001-03-01", Site.Scalar("select convert(varchar(10),apply_date,121) from t_holiday_apply where per_id='sysset_p'"));
     }
