@@ -51,9 +51,9 @@ namespace selraria.aspx
 
 		private void bindgv()
 		{
-			string sql="select p.id,p.per_id,p.per_ch_name,p.dept,p.pwd "+ 
+			string sql="select p.id,p.per_id,p.per_name,d.dept_name,p.pwd "+ 
 				" from t_system_person p,t_system_department d"+
-				" where p.dept=d.id and d.id=" + deptid;
+				" where p.dept_id=d.id and d.id=" + deptid;
 			DataView dv=new DataView();
 			try
 			{
@@ -150,7 +150,7 @@ namespace selraria.aspx
 
 		protected void btnOK_Click(object sender, System.EventArgs e)
 		{
-			string userpwd=con.md5(tb_pwd.Text,32).ToString();
+			string userpwd=tb_pwd.Text;
 			string pwd=hd_pwd.Value;
 			string id=hd_id.Value;
 			string name=hd_name.Value;

@@ -9,7 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using System.Data.SqlClient;
-using System.Data.OleDb;
+using ExcelDataReader;
 using System.IO;
 
 namespace selraria.aspx.sys
@@ -68,23 +68,27 @@ namespace selraria.aspx.sys
                     return;
                 }
 
-                string MyConnection2 = "";
-                // .xls files are opened with the Jet provider and .xlsx files with ACE; HDR=Yes
-                // treats the first row as headers and IMEX=1 reads mixed columns as text.
-                if (fndir == ".xls")
-                {
-                    MyConnection2 = "Provider = Microsoft.Jet.OLEDB.4.0 ; Data Source ='" + pfn + "';Extended Properties='Excel 8.0;HDR=Yes;IMEX=1'";
-                }
-                else
-                {
-                    MyConnection2 = "Provider = Microsoft.ACE.OLEDB.12.0 ; Data Source ='" + pfn + "';Extended Properties='Excel 12.0;HDR=Yes;IMEX=1'";
-                }
-
-                OleDbConnection MyConnection;
-                MyConnection = new OleDbConnection(MyConnection2);
+                // Mono has no OleDb (new OleDbConnection throws, and its finalizer ends the process), so
+                // ExcelDataReader reads each sheet into ds, its first row giving the column names as
+                // HDR=Yes did; dt1 lists the sheets as the OleDb schema did.
+                DataSet ds = new DataSet();
+                DataTable dt1 = new DataTable();
+                dt1.Columns.Add("TABLE_NAME");
                 try
                 {
-                    MyConnection.Open();
+                    using (IExcelDataReader rd = ExcelReaderFactory.CreateReader(File.OpenRead(pfn)))
+                        do
+                        {
+                            DataTable t = ds.Tables.Add();
+                            dt1.Rows.Add(rd.Name + "$");
+                            while (rd.Read())
+                            {
+                                object[] row = new object[rd.FieldCount];
+                                rd.GetValues(row);
+                                if (t.Columns.Count == 0) foreach (object h in row) t.Columns.Add(Convert.ToString(h));
+                                else t.Rows.Add(row);
+                            }
+                        } while (rd.NextResult());
                 }
                 catch
                 {
@@ -92,25 +96,11 @@ namespace selraria.aspx.sys
                     return;
                 }
 
-                DataTable dt1 = MyConnection.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
-                MyConnection.Close();              
                 // Only the first table the schema lists is checked, and it must be sheet1$, which
                 // is the sheet read below.
                 if (dt1.Rows[0]["TABLE_NAME"].ToString().ToLower() != "sheet1$")
                 {
                     ShowMessage("Excel工作表名称必须为‘sheet1’");
-                    return;
-                }
-
-                OleDbDataAdapter MyDA = new OleDbDataAdapter("select * from [Sheet1$]", MyConnection);
-                DataSet ds = new DataSet();
-                try
-                {
-                    MyDA.Fill(ds);
-                }
-                catch (Exception ex)
-                {
-                    ShowMessage("上传文件格式错误，请检查Excel工作表名称或有效数据区域!");
                     return;
                 }
 
