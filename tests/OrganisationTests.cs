@@ -85,11 +85,11 @@ public class OrganisationTests
         b.Get(list);
         b.Post("Pager1$btn_add");
         Assert.Contains("sys/person_edit.aspx?id=~deptname=" + dn + "~deptid=" + d, b.Html);
-        foreach (var (id, name, role, kq) in new[] { (clerk, "文员", "cklist_role$0", ""), (boss, "经理", "cklist_role$1", d.ToString()) })
+        foreach (var (id, name, box, role, kq) in new[] { (clerk, "文员", "cklist_role$0", "3", ""), (boss, "经理", "cklist_role$1", "2", d.ToString()) })
         {
             b.Get("aspx/sys/person_edit.aspx?id=&deptname=" + dn + "&deptid=" + d);
             Assert.Equal(dn, b.Fields()["tb_dept"]);
-            b.Post("btn_save", new() { ["tb_per_id"] = id, ["tb_per_name"] = name, ["tb_pwd"] = "pw", [role] = "on", ["hd_kq_dept"] = kq, ["tb_kq_dept"] = kq == "" ? "" : dn, ["hd_perid"] = kq == "" ? "" : clerk });
+            b.Post("btn_save", new() { ["tb_per_id"] = id, ["tb_per_name"] = name, ["tb_pwd"] = "pw", [box] = role, ["hd_kq_dept"] = kq, ["tb_kq_dept"] = kq == "" ? "" : dn, ["hd_perid"] = kq == "" ? "" : clerk });
             Assert.Equal("保存成功!", b.Alert());
         }
         Assert.Equal(d.ToString(), Site.Scalar("select manager_dept_id from t_system_person where per_id=@p", ("@p", boss)));
@@ -150,7 +150,7 @@ public class OrganisationTests
         b.Get("aspx/department.aspx?flag=3");
         Assert.Contains("href=\"select_manager.aspx?deptid=" + d + "\" target=\"per\"", b.Html);
         b.Get("aspx/select_manager.aspx?deptid=" + top);
-        Assert.Contains("sel('" + boss + "'", b.Html);
+        Assert.Contains("sel(&#39;" + boss + "&#39;", b.Html);
         Assert.DoesNotContain(clerk, b.Html);
 
         b.Get("aspx/select_mul_per.aspx");

@@ -14,7 +14,7 @@
 <div id="Div1" runat="server">
 <asp:GridView ID="gdv" runat="server" AutoGenerateColumns="false" AllowPaging="true" PagerSettings-Visible="false" AllowSorting="true" OnSorting="gdv_Sorting">
 <Columns>
-<asp:TemplateField><ItemTemplate><input type="checkbox" name="chk" value="<%# Eval("per_id") %>" title="<%# Eval("per_name") %>" /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField><ItemTemplate><input type="checkbox" name="chk" value="<%# DataBinder.Eval(Container.DataItem, "per_id") %>" title="<%# DataBinder.Eval(Container.DataItem, "per_name") %>" /></ItemTemplate></asp:TemplateField>
 <asp:BoundField DataField="per_id" HeaderText="编号" SortExpression="per_id" />
 <asp:BoundField DataField="per_name" HeaderText="姓名" SortExpression="per_name" />
 <asp:BoundField DataField="duty" HeaderText="职务" SortExpression="duty" />

@@ -13,7 +13,7 @@
 <asp:Button ID="btn_imp" runat="server" Text="导入" OnClientClick="ShowModal('sys/imp_person_grid.aspx',500,300);return false;" />
 <asp:GridView ID="gdv" runat="server" AutoGenerateColumns="false" AllowPaging="true" PagerSettings-Visible="false" AllowSorting="true" OnSorting="gdv_Sorting" OnRowDataBound="gdv_RowDataBound">
 <Columns>
-<asp:TemplateField><ItemTemplate><input type="checkbox" name="chk" value="<%# Eval("id") %>" /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField><ItemTemplate><input type="checkbox" name="chk" value="<%# DataBinder.Eval(Container.DataItem, "id") %>" /></ItemTemplate></asp:TemplateField>
 <asp:BoundField DataField="per_id" HeaderText="编号" SortExpression="per_id" />
 <asp:BoundField DataField="per_name" HeaderText="姓名" SortExpression="per_name" />
 <asp:BoundField DataField="sex" HeaderText="性别" SortExpression="sex" />
