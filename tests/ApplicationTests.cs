@@ -14,10 +14,10 @@ public class ApplicationTests
     {
         Site.Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(1,@n,9)", ("@n", "部门" + tag));
         string d = Site.Scalar("select max(id) from t_system_department").ToString();
-        Site.Exec("insert into t_system_person(per_id,per_name,dept_id,pwd) values(@p,@n,@d,'1')", ("@p", "e" + tag), ("@n", "员工" + tag), ("@d", d));
-        Site.Exec("insert into t_system_person(per_id,per_name,dept_id,pwd,manager_dept_id) values(@p,@n,@d,'1',@d)", ("@p", "m" + tag), ("@n", "经理" + tag), ("@d", d));
-        Site.Exec("insert into t_system_role_user(role_id,per_id) values(3,@p)", ("@p", "e" + tag));
-        Site.Exec("insert into t_system_role_user(role_id,per_id) values(2,@p)", ("@p", "m" + tag));
+        Site.AddPerson("e" + tag, "员工" + tag);
+        Site.AddPerson("m" + tag, "经理" + tag, "manager");
+        Site.Exec("update t_system_person set dept_id=@d where per_id in (@e,@m)", ("@d", d), ("@e", "e" + tag), ("@m", "m" + tag));
+        Site.Exec("update t_system_person set manager_dept_id=@d where per_id=@m", ("@d", d), ("@m", "m" + tag));
         return ("e" + tag, "m" + tag);
     }
 

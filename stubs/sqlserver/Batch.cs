@@ -574,11 +574,14 @@ class Batch
         if (W(++i) != "set") throw Syntax(T[i].S);
         int e = Find(++i, b, "where");
         if (Find(i, e, "from") < e) throw NotSupported("update ... from");
+        var seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         var sets = Split(i, e).Select(r =>
         {
             int eq = r.a;
             while (eq < r.b && !Is(eq, "=")) eq++;
             if (eq == r.b || T[eq - 1].K == 'v') throw NotSupported(Text(r.a, r.b));
+            if (!seen.Add(T[eq - 1].S))
+                throw new SqlErr(264, $"The column name '{T[eq - 1].S}' is specified more than once in the SET clause or column list of an INSERT. A column cannot be assigned more than one value in the same clause.");
             return $"\"{T[eq - 1].S}\" = {Wrap(tbl, T[eq - 1].S, X(eq + 1, r.b))}";
         });
         return $"update \"{tbl}\" set {string.Join(", ", sets)} {X(e, b)}";
