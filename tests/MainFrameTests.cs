@@ -78,4 +78,21 @@ public class MainFrameTests
         string body = mail.Replace("\r", "").Split("\n\n")[1].Trim();
         Assert.Contains("admin 登录密码", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(body)));
     }
+
+    [Fact]
+    public void StaffListExportDownloadsTheListsRows()
+    {
+        Site.Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(0,'导出部',1)");
+        Site.AddPerson("mf_exp1", "导出甲");
+        Site.AddPerson("mf_exp2", "导出乙");
+        Site.Exec("update t_system_person set dept_id=(select id from t_system_department where dept_name='导出部') where per_id like 'mf_exp%'");
+        var b = Browser.Login();
+        b.Get("aspx/sys/person.aspx?deptid=" + Site.Scalar("select id from t_system_department where dept_name='导出部'") + "&deptname=导出部");
+        b.Post("btn_export");
+        Assert.Contains("attachment", b.Response.Content.Headers.ContentDisposition.ToString());
+        var rows = Regex.Matches(b.Html, "<tr>(.*?)</tr>", RegexOptions.Singleline).Select(m => m.Groups[1].Value).ToList();
+        Assert.Equal(3, rows.Count);
+        Assert.Contains("mf_exp1", rows[1] + rows[2]);
+        Assert.Contains("导出乙", rows[1] + rows[2]);
+    }
 }

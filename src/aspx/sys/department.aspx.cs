@@ -92,7 +92,7 @@ namespace selraria.aspx.sys
 				id=tvDept.GetNodeFromIndex(tvDept.SelectedNodeIndex).NodeData;
 			
 			Session["title"]="部门信息";
-			url="../showModal.aspx?url=sys/department_edit.aspx?action=add~id=" + id + "~title=部门信息";
+			url="../ShowModal.aspx?url=sys/department_edit.aspx?action=add~id=" + id + "~title=部门信息";
 	
 		}
 
@@ -157,7 +157,7 @@ namespace selraria.aspx.sys
 		protected void btnModify_Click(object sender, System.EventArgs e)
 		{
 			string id=tvDept.GetNodeFromIndex(tvDept.SelectedNodeIndex).NodeData;
-			url="../showModal.aspx?url=sys/department_edit.aspx?action=modi~id=" + id + "~title=部门信息";
+			url="../ShowModal.aspx?url=sys/department_edit.aspx?action=modi~id=" + id + "~title=部门信息";
 		}
 		#endregion
 	}

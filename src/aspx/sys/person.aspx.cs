@@ -194,7 +194,7 @@ namespace selraria.aspx.sys
             if (Pager1.msg == "add")
             {
                 string id = "";
-                url = "../showModal.aspx?url=sys/person_edit.aspx?id=" + id + "~deptname=" + deptname + "~deptid=" + deptid;
+                url = "../ShowModal.aspx?url=sys/person_edit.aspx?id=" + id + "~deptname=" + deptname + "~deptid=" + deptid;
             }
             else if (Pager1.msg == "del")
             {
@@ -215,7 +215,7 @@ namespace selraria.aspx.sys
                 }
                 else
                 {
-                    url = "../showModal.aspx?url=sys/person_edit.aspx?id=" + id;
+                    url = "../ShowModal.aspx?url=sys/person_edit.aspx?id=" + id;
                     hdSetValue.Value = "";
                 }
             }
