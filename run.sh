@@ -6,7 +6,11 @@ set -e
 cd "$(dirname "$0")"
 ROOT=$PWD
 DATA=$(mkdir -p "${DATA:-data}" && cd "${DATA:-data}" && pwd)
-stop() { for p in "$DATA"/*.pid; do [ -f "$p" ] && kill "$(cat "$p")" 2>/dev/null; rm -f "$p"; done; return 0; }
+stop() {
+  for p in "$DATA"/*.pid; do [ -f "$p" ] || continue; pid=$(cat "$p"); rm -f "$p"
+    kill "$pid" 2>/dev/null && for i in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.2; done
+  done; return 0
+}
 if [ "$1" = stop ]; then stop; exit 0; fi
 stop
 dotnet build -v q -nologo stubs/sqlserver -o "$ROOT/stubs/sqlserver/bin/out" >/dev/null
