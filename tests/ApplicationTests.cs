@@ -12,12 +12,9 @@ public class ApplicationTests
     /// <summary>An employee ("e"+tag) in a new department and their manager ("m"+tag), who manages it; password 1.</summary>
     static (string, string) People(string tag)
     {
-        Site.Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(1,@n,9)", ("@n", "部门" + tag));
-        string d = Site.Scalar("select max(id) from t_system_department").ToString();
-        Site.AddPerson("e" + tag, "员工" + tag);
-        Site.AddPerson("m" + tag, "经理" + tag, "manager");
-        Site.Exec("update t_system_person set dept_id=@d where per_id in (@e,@m)", ("@d", d), ("@e", "e" + tag), ("@m", "m" + tag));
-        Site.Exec("update t_system_person set manager_dept_id=@d where per_id=@m", ("@d", d), ("@m", "m" + tag));
+        int d = Site.NewDept("部门" + tag, 1);
+        Site.AddPerson("e" + tag, d, pwd: "1", name: "员工" + tag);
+        Site.AddPerson("m" + tag, d, 2, "1", "经理" + tag, managerDept: d.ToString());
         return ("e" + tag, "m" + tag);
     }
 
@@ -28,7 +25,7 @@ public class ApplicationTests
         return b;
     }
 
-    static string Last(string per) => Site.Scalar("select max(id) from t_holiday_apply where per_id=@p", ("@p", per)).ToString();
+    static string Last(string per) => Site.Id("select max(id) from t_holiday_apply where per_id=@p", ("@p", per));
     static string Col(string col, string id) => Site.Scalar("select " + col + " from t_holiday_apply where id=@i", ("@i", id)).ToString();
 
     static string Temp(string name)
@@ -110,7 +107,7 @@ public class ApplicationTests
     public void ShiftSwap()
     {
         var (e, m) = People("tb");
-        string normal = Site.Scalar("select id from t_kq_class where class_name='正常班'").ToString(), rest = Site.Scalar("select id from t_kq_class where class_name='休息'").ToString();
+        string normal = Site.Id("select id from t_kq_class where class_name='正常班'"), rest = Site.Id("select id from t_kq_class where class_name='休息'");
         foreach (var day in new[] { "2031-06-02", "2031-06-03", "2031-06-04" })
             Site.Exec("insert into t_kq_arrange_class(per_id,ac_date,class_id) values(@p,@d,@c)", ("@p", e), ("@d", day), ("@c", normal));
         var b = Open(e, "aspx/jq/tb_apply_edit.aspx?menuId=23");

@@ -11,8 +11,6 @@ public class AttendanceTests
         ["tb_on_s_time"] = "07:00", ["tb_on_e_time"] = "10:00", ["tb_off_s_time"] = "17:00", ["tb_off_e_time"] = "22:00",
     };
 
-    static string Id(string sql, params (string, object)[] pars) => Site.Scalar(sql, pars).ToString();
-
     [Fact]
     public void Shifts()
     {
@@ -26,21 +24,21 @@ public class AttendanceTests
         two["tb_on_time1"] = "14:00";
         b.Post("btnSave", two);
         Assert.Equal("保存成功!", b.Alert());
-        Assert.Equal("1", Id("select card_type from t_kq_class where class_name='两头班T'"));
-        Assert.Equal("14:00", Id("select on_time1 from t_kq_class where class_name='两头班T'"));
-        string id = Id("select id from t_kq_class where class_name='白班T'");
+        Assert.Equal("1", Site.Id("select card_type from t_kq_class where class_name='两头班T'"));
+        Assert.Equal("14:00", Site.Id("select on_time1 from t_kq_class where class_name='两头班T'"));
+        string id = Site.Id("select id from t_kq_class where class_name='白班T'");
         b.Get("aspx/kq/class_set_edit.aspx?menuId=31&id=" + id);
         Assert.Equal("18:00", b.Fields()["tb_off_time"]);
         b.Post("btnSave", new() { ["tb_off_time"] = "17:30" });
         Assert.Equal("修改成功!", b.Alert());
-        Assert.Equal("17:30", Id("select off_time from t_kq_class where id=" + id));
+        Assert.Equal("17:30", Site.Id("select off_time from t_kq_class where id=" + id));
     }
 
     [Fact]
     public void ShiftOnOneDate()
     {
         var b = Browser.Login();
-        string id = Id("select id from t_kq_class where class_name='正常班'");
+        string id = Site.Id("select id from t_kq_class where class_name='正常班'");
         b.Get("aspx/kq/class_info.aspx?class_id=" + id + "&date1=2026-05-06");
         Assert.Equal("09:00", b.Fields()["tb_on_time"]);
         b.Post("btnSave", new() { ["tb_on_time"] = "08:30" });
@@ -59,7 +57,7 @@ public class AttendanceTests
         b.Get("aspx/kq/feast_edit.aspx?menuId=32");
         b.Post("btnSave", new() { ["tb_feast_name"] = "国庆", ["txtsdate"] = "2026-10-01", ["txtedate"] = "2026-10-03" });
         Assert.Equal("保存成功!", b.Alert());
-        Assert.Equal("3", Id("select count(*) from t_kq_feast where feast_name='国庆'"));
+        Assert.Equal("3", Site.Id("select count(*) from t_kq_feast where feast_name='国庆'"));
         b.Post("btn_continue");
         Assert.Equal("", b.Fields()["tb_feast_name"]);
         Assert.Equal("", b.Fields()["txtsdate"]);
@@ -79,23 +77,20 @@ public class AttendanceTests
         // 新增的节点已选中: 改名
         b.Post("btn_save", new() { ["tb_info_type"] = "早退规则T2" });
         Assert.Equal("修改成功!", b.Alert());
-        Assert.Equal("1", Id("select count(*) from t_kq_rule_define where rule_name='早退规则T2'"));
-        string index = Id("select count(*) from t_kq_rule_define where id<(select id from t_kq_rule_define where rule_name='迟到规则T')");
+        Assert.Equal("1", Site.Id("select count(*) from t_kq_rule_define where rule_name='早退规则T2'"));
+        string index = Site.Id("select count(*) from t_kq_rule_define where id<(select id from t_kq_rule_define where rule_name='迟到规则T')");
         b.Get("aspx/kq/rule.aspx");
         b.Post("btnDelete", new() { ["tvBase"] = index });
         Assert.Equal("删除成功!", b.Alert());
-        Assert.Equal("0", Id("select count(*) from t_kq_rule_define where rule_name='迟到规则T'"));
+        Assert.Equal("0", Site.Id("select count(*) from t_kq_rule_define where rule_name='迟到规则T'"));
     }
 
     [Fact]
     public void StaffByDepartment()
     {
-        Site.Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(1,'考勤部T',1)");
-        string top = Id("select id from t_system_department where dept_name='考勤部T'");
-        Site.Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(@p,'考勤组T',1)", ("@p", int.Parse(top)));
-        string sub = Id("select id from t_system_department where dept_name='考勤组T'");
-        Site.Exec("insert into t_system_person(per_id,per_name,sex,dept_id,duty,pwd) values('kq01','甲考勤','男',@d,'职员','1')", ("@d", int.Parse(top)));
-        Site.Exec("insert into t_system_person(per_id,per_name,sex,dept_id,duty,pwd) values('kq02','乙考勤','女',@d,'职员','1')", ("@d", int.Parse(sub)));
+        int top = Site.NewDept("考勤部T", 1), sub = Site.NewDept("考勤组T", top);
+        Site.Exec("insert into t_system_person(per_id,per_name,sex,dept_id,duty,pwd) values('kq01','甲考勤','男',@d,'职员','1')", ("@d", top));
+        Site.Exec("insert into t_system_person(per_id,per_name,sex,dept_id,duty,pwd) values('kq02','乙考勤','女',@d,'职员','1')", ("@d", sub));
         var b = Browser.Login();
         b.Get("aspx/kq/person.aspx?deptid=" + top + "&deptname=考勤部T");
         Assert.Contains("甲考勤", b.Html);
@@ -125,7 +120,7 @@ public class AttendanceTests
         b.Get("aspx/kq/class_set_edit.aspx?menuId=31");
         b.Post("btnSave", Shift("错时班T", "9点", "18:00"));
         Assert.Equal("", b.Alert());
-        Assert.Equal("0", Id("select count(*) from t_kq_class where class_name='错时班T'"));
+        Assert.Equal("0", Site.Id("select count(*) from t_kq_class where class_name='错时班T'"));
         b.Get("aspx/kq/rule.aspx?menuId=33");
         b.Post("btnDelete");
         Assert.Equal("请选择一个类型!", b.Alert());

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -11,40 +8,14 @@ using Xunit;
 public class LeaveSetupTests
 {
     static readonly string Year = DateTime.Now.Year.ToString();
-    static string U() => Guid.NewGuid().ToString("N").Substring(0, 6);
-    static string Menu(string page) => Site.Scalar("select id from t_system_menu where url like @u", ("@u", "%" + page)).ToString();
-    static string HdId(string name) => Site.Scalar("select id from t_holiday_set where hd_name=@n", ("@n", name)).ToString();
-
-    static void Person(string id, string workTime = null)
-    {
-        Site.Exec("insert into t_system_person(per_id,per_name,pwd,work_time) values(@p,@p,'pw',@w)", ("@p", id), ("@w", workTime));
-        Site.Exec("insert into t_system_role_user(per_id,role_id) select @p,id from t_system_baseinfo where info_type='角色类型' and info_code='common'", ("@p", id));
-    }
-
-    /// <summary>A workbook with one sheet of text cells (the first row is the header).</summary>
-    static string Xlsx(string sheet, params string[][] rows)
-    {
-        string path = Path.Combine(Path.GetTempPath(), "leave" + U() + ".xlsx");
-        using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
-        {
-            void Put(string name, string xml) { using var w = new StreamWriter(zip.CreateEntry(name).Open()); w.Write("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + xml); }
-            const string ns = "http://schemas.openxmlformats.org/", rel = ns + "officeDocument/2006/relationships";
-            Put("[Content_Types].xml", $"<Types xmlns=\"{ns}package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>"
-                + "<Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/><Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>");
-            Put("_rels/.rels", $"<Relationships xmlns=\"{ns}package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"{rel}/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
-            Put("xl/workbook.xml", $"<workbook xmlns=\"{ns}spreadsheetml/2006/main\" xmlns:r=\"{rel}\"><sheets><sheet name=\"{sheet}\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
-            Put("xl/_rels/workbook.xml.rels", $"<Relationships xmlns=\"{ns}package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"{rel}/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
-            Put("xl/worksheets/sheet1.xml", $"<worksheet xmlns=\"{ns}spreadsheetml/2006/main\"><sheetData>"
-                + string.Concat(rows.Select(r => "<row>" + string.Concat(r.Select(c => $"<c t=\"inlineStr\"><is><t>{WebUtility.HtmlEncode(c)}</t></is></c>")) + "</row>")) + "</sheetData></worksheet>");
-        }
-        return path;
-    }
+    static string Menu(string page) => Site.Id("select id from t_system_menu where url like @u", ("@u", "%" + page));
+    static string HdId(string name) => Site.Id("select id from t_holiday_set where hd_name=@n", ("@n", name));
 
     [Fact]
     public void AddAndEditALeaveType()
     {
         var b = Browser.Login();
-        string name = "婚假" + U();
+        string name = "婚假" + Site.Uid();
         b.Get("aspx/jq/holiday_set_edit.aspx?menuId=" + Menu("jq/holiday_set_edit.aspx"));
         string flow = Regex.Match(b.Html, "<option value=\"(\\d+)\">").Groups[1].Value;
         b.Post("btnSave", new() { ["tb_holiday_name"] = name, ["tb_sortid"] = "9", ["tb_limit_days"] = "3", ["ddl_flow"] = flow });
@@ -64,10 +35,10 @@ public class LeaveSetupTests
     public void AddEditDeleteAndCopyFlowSteps()
     {
         var b = Browser.Login();
-        string fname = "流程" + U();
-        string Flow(string n) { Site.Exec("insert into t_system_baseinfo(info_type,info_name,info_code,sort_id) values('审批流程',@n,@n,99)", ("@n", n)); return Site.Scalar("select id from t_system_baseinfo where info_name=@n", ("@n", n)).ToString(); }
+        string fname = "流程" + Site.Uid();
+        string Flow(string n) { Site.Exec("insert into t_system_baseinfo(info_type,info_name,info_code,sort_id) values('审批流程',@n,@n,99)", ("@n", n)); return Site.Id("select id from t_system_baseinfo where info_name=@n", ("@n", n)); }
         string flow = Flow(fname), target = Flow(fname + "复制");
-        string role = Site.Scalar("select id from t_system_baseinfo where info_type='角色类型' and info_code='manager'").ToString();
+        string role = Site.Id("select id from t_system_baseinfo where info_type='角色类型' and info_code='manager'");
         string grid = "aspx/jq/flow_grid.aspx?menuId=" + Menu("jq/flow_grid.aspx") + "&flowid=" + flow + "&flowname=" + Uri.EscapeDataString(fname);
         b.Get(grid);
         b.Post("Pager1$btn_add");
@@ -76,7 +47,7 @@ public class LeaveSetupTests
         b.Get("aspx/jq/flow_edit.aspx?flowid=" + flow);
         b.Post("btnSave", new() { ["ddl_cur_state"] = "1", ["ddl_cur_role"] = role, ["tb_condition"] = "1=1", ["tb_next_id"] = "0" });
         Assert.Equal("保存成功!", b.Alert());
-        string step = Site.Scalar("select id from t_flow_define where flow_id=" + flow).ToString();
+        string step = Site.Id("select id from t_flow_define where flow_id=" + flow);
 
         b.Get(grid);
         b.Post("Pager1$btn_modify", new() { ["hd"] = step });
@@ -109,8 +80,8 @@ public class LeaveSetupTests
     [Fact]
     public void AnEntitlementShowsOnTheHomePage()
     {
-        string p = "eh" + U();
-        Person(p);
+        string p = "eh" + Site.Uid();
+        Site.AddPerson(p);
         var b = Browser.Login();
         b.Get("aspx/jq/person_holiday_edit.aspx?menuId=" + Menu("jq/person_holiday_edit.aspx"));
         Assert.Equal(Year, b.Fields()["tb_year"]);
@@ -125,13 +96,13 @@ public class LeaveSetupTests
     [Fact]
     public void ImportEntitlements()
     {
-        string p1 = "ei" + U(), p2 = "ei" + U();
-        Person(p1); Person(p2);
+        string p1 = "ei" + Site.Uid(), p2 = "ei" + Site.Uid();
+        Site.AddPerson(p1); Site.AddPerson(p2);
         string[] head = { "工号", "姓名", "年度", "假期", "天数", "次数", "已用天数", "已用次数", "开始", "结束" };
-        string file = Xlsx("Sheet1", head,
+        string file = Site.Xlsx("Sheet1", head,
             new[] { p1, p1, Year, "事假", "6", "2", "", "", Year + "-01-01", Year + "-12-31" },
             new[] { p2, p2, Year, "事假", "7", "2", "1", "", Year + "-01-01", Year + "-12-31" },
-            new[] { "nobody" + U(), "x", Year, "事假", "8", "2", "", "", Year + "-01-01", Year + "-12-31" });
+            new[] { "nobody" + Site.Uid(), "x", Year, "事假", "8", "2", "", "", Year + "-01-01", Year + "-12-31" });
         var b = Browser.Login();
         b.Get("aspx/jq/imp_person_holiday.aspx?menuId=" + Menu("jq/imp_person_holiday.aspx"));
         b.Post("btn_imp", null, new() { ["fileup"] = file });
@@ -143,8 +114,8 @@ public class LeaveSetupTests
     [Fact]
     public void AnnualLeaveFollowsEachPersonsBracket()
     {
-        string p = "nx" + U();
-        Person(p + "a", "2028-03-01"); Person(p + "b", "2016-05-01"); Person(p + "c", "2032-02-01");
+        string p = "nx" + Site.Uid();
+        Site.AddPerson(p + "a", workTime: "2028-03-01"); Site.AddPerson(p + "b", workTime: "2016-05-01"); Site.AddPerson(p + "c", workTime: "2032-02-01");
         var b = Browser.Login();
         Assert.StartsWith("{\"type\":\"success\"", b.Get("aspx/jq/holiday.aspx?method=nxj&nian=2031"));
         double Days(string id) => Convert.ToDouble(Site.Scalar("select hd_days from t_person_holiday where nian='2031' and per_id=@p and hd_id=" + HdId("年休假"), ("@p", id)));
@@ -173,7 +144,7 @@ public class LeaveSetupTests
         Assert.Equal("假期名称已存在,请重输入！", b.Alert());
 
         b.Get("aspx/jq/imp_person_holiday.aspx");
-        b.Post("btn_imp", null, new() { ["fileup"] = Xlsx("假期", new[] { "工号" }, new[] { "admin" }) });
+        b.Post("btn_imp", null, new() { ["fileup"] = Site.Xlsx("假期", new[] { "工号" }, new[] { "admin" }) });
         Assert.Equal("Excel工作表名称必须为‘sheet1’", b.Alert());
     }
 }

@@ -7,7 +7,9 @@ public class LoginTests
     [Fact]
     public void AdminLogsInAndLandsOnTheMainFrame()
     {
-        Assert.Contains((string)Site.Scalar("select content from t_system_info"), new Browser().Get("default.aspx"));
+        var page = new Browser();
+        Assert.Contains((string)Site.Scalar("select content from t_system_info"), page.Get("default.aspx"));
+        Assert.Equal("utf-8", page.Response.Content.Headers.ContentType.CharSet);
         var b = Browser.Login();
         Assert.Contains("欢迎您，管理员!", b.Get("html/menu_data.aspx?method=getuser"));
     }

@@ -13,7 +13,7 @@ public class MainFrameTests
     [Fact]
     public void MainFrameShowsWelcomeMenuAndTrial()
     {
-        Site.AddPerson("mf_emp", "员工甲");
+        Site.AddPerson("mf_emp", pwd: "1", name: "员工甲");
         var admin = Browser.Login();
         Assert.Contains("试用期还剩 60 天!", admin.Get("html/menu_data.aspx?method=getinfo"));
         Assert.Contains("系统设置", admin.Get("html/menu_data.aspx?method=getmenu"));
@@ -27,8 +27,8 @@ public class MainFrameTests
     [Fact]
     public void HomePageListsBalancesAndRequestsWaitingForMe()
     {
-        Site.AddPerson("mf_boss", "经理乙", "manager");
-        Site.AddPerson("mf_worker", "员工丙");
+        Site.AddPerson("mf_boss", role: 2, pwd: "1", name: "经理乙");
+        Site.AddPerson("mf_worker", name: "员工丙");
         Site.Exec("insert into t_person_holiday(per_id,nian,hd_id,hd_days,use_days) values('mf_boss','2026',2,10,3)");
         Site.Exec("insert into t_holiday_apply(flow_type,per_id,dept_id,hd_id,apply_days,approve_state,cur_approve_role) values(0,'mf_worker',1,2,2,2,2)");
         var b = Browser.Login("mf_boss", "1");
@@ -42,7 +42,7 @@ public class MainFrameTests
     [Fact]
     public void ChangePasswordOnBothPages()
     {
-        Site.AddPerson("mf_pwd", "改密码", "common", "old1");
+        Site.AddPerson("mf_pwd", pwd: "old1", name: "改密码");
         var b = Browser.Login("mf_pwd", "old1");
         b.Get("aspx/changepassword.aspx");
         b.Post("Button1", new() { ["TextBox1"] = "bad", ["TextBox2"] = "new1", ["TextBox3"] = "new1" });
@@ -82,12 +82,11 @@ public class MainFrameTests
     [Fact]
     public void StaffListExportDownloadsTheListsRows()
     {
-        Site.Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(0,'导出部',1)");
-        Site.AddPerson("mf_exp1", "导出甲");
-        Site.AddPerson("mf_exp2", "导出乙");
-        Site.Exec("update t_system_person set dept_id=(select id from t_system_department where dept_name='导出部') where per_id like 'mf_exp%'");
+        int d = Site.NewDept("导出部");
+        Site.AddPerson("mf_exp1", d, name: "导出甲");
+        Site.AddPerson("mf_exp2", d, name: "导出乙");
         var b = Browser.Login();
-        b.Get("aspx/sys/person.aspx?deptid=" + Site.Scalar("select id from t_system_department where dept_name='导出部'") + "&deptname=导出部");
+        b.Get("aspx/sys/person.aspx?deptid=" + d + "&deptname=导出部");
         b.Post("btn_export");
         Assert.Contains("attachment", b.Response.Content.Headers.ContentDisposition.ToString());
         var rows = Regex.Matches(b.Html, "<tr>(.*?)</tr>", RegexOptions.Singleline).Select(m => m.Groups[1].Value).ToList();

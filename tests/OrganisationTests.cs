@@ -1,49 +1,18 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
 [Collection("site")]
 public class OrganisationTests
 {
-    static string Uid() => Guid.NewGuid().ToString("N").Substring(0, 8);
-
     // The tree's index ("0.1") of the node with this text, as a click posts it back.
     static string Node(string html, string text) => Regex.Match(html, @"([\d.]+)&#39;;__doPostBack[^>]*>" + text + "<").Groups[1].Value;
-
-    static int NewDept(string name, int parent = 0)
-    {
-        Site.Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(@p,@n,1)", ("@p", parent), ("@n", name));
-        return Convert.ToInt32(Site.Scalar("select id from t_system_department where dept_name=@n", ("@n", name)));
-    }
-
-    static void NewPerson(string perid, int dept, int role = 0, string pwd = "")
-    {
-        Site.Exec("insert into t_system_person(per_id,per_name,sex,dept_id,pwd) values(@i,@i,'男',@d,@w)", ("@i", perid), ("@d", dept), ("@w", pwd));
-        if (role > 0) Site.Exec("insert into t_system_role_user(role_id,per_id) values(@r,@i)", ("@r", role), ("@i", perid));
-    }
-
-    // A workbook with one sheet of text cells, the first row being the header.
-    static string Xlsx(string sheet, params string[][] rows)
-    {
-        string path = Path.Combine(Path.GetTempPath(), Uid() + ".xlsx");
-        using var z = ZipFile.Open(path, ZipArchiveMode.Create);
-        void Put(string n, string s) { using var w = new StreamWriter(z.CreateEntry(n).Open()); w.Write(s); }
-        const string R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships", M = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
-        Put("xl/workbook.xml", $"<workbook xmlns=\"{M}\" xmlns:r=\"{R}\"><sheets><sheet name=\"{sheet}\" sheetId=\"1\" r:id=\"s\"/></sheets></workbook>");
-        Put("xl/_rels/workbook.xml.rels", $"<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"s\" Type=\"{R}/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
-        Put("xl/worksheets/sheet1.xml", $"<worksheet xmlns=\"{M}\"><sheetData>" + string.Concat(rows.Select(r => "<row>" + string.Concat(r.Select(v => $"<c t=\"inlineStr\"><is><t>{v}</t></is></c>")) + "</row>")) + "</sheetData></worksheet>");
-        return path;
-    }
 
     [Fact]
     public void ManageDepartments()
     {
         var b = Browser.Login();
-        string a = "部门" + Uid(), sub = "子部门" + Uid(), renamed = sub + "改";
+        string a = "部门" + Site.Uid(), sub = "子部门" + Site.Uid(), renamed = sub + "改";
         b.Get("aspx/sys/department.aspx");
         b.Post("btnAdd");
         Assert.Contains("sys/department_edit.aspx?action=add~id=0~", b.Html);
@@ -66,8 +35,8 @@ public class OrganisationTests
         b.Post("btnsave", new() { ["tbDeptName"] = renamed });
         Assert.Equal(renamed, Site.Scalar("select dept_name from t_system_department where id=@i", ("@i", sid)));
 
-        string who = "p" + Uid();
-        NewPerson(who, int.Parse(sid));
+        string who = "p" + Site.Uid();
+        Site.AddPerson(who, int.Parse(sid));
         b.Get("aspx/sys/department.aspx");
         b.Post("btnDelete", new() { ["tvDept"] = Node(b.Html, a) });
         Assert.Equal("删除成功！", b.Alert());
@@ -79,8 +48,8 @@ public class OrganisationTests
     public void ManageStaff()
     {
         var b = Browser.Login();
-        string dn = "员工部" + Uid(), boss = "m" + Uid(), clerk = "c" + Uid();
-        int d = NewDept(dn);
+        string dn = "员工部" + Site.Uid(), boss = "m" + Site.Uid(), clerk = "c" + Site.Uid();
+        int d = Site.NewDept(dn);
         string list = "aspx/sys/person.aspx?deptid=" + d + "&deptname=" + dn;
         b.Get(list);
         b.Post("Pager1$btn_add");
@@ -96,7 +65,7 @@ public class OrganisationTests
         Assert.Equal(2, Site.Scalar("select role_id from t_system_role_user where per_id=@p", ("@p", boss)));
 
         b.Get(list);
-        string cid = Site.Scalar("select id from t_system_person where per_id=@p", ("@p", clerk)).ToString();
+        string cid = Site.Id("select id from t_system_person where per_id=@p", ("@p", clerk));
         b.Post("Pager1$btn_modify", new() { ["hdSetValue"] = cid });
         Assert.Contains("sys/person_edit.aspx?id=" + cid, b.Html);
         b.Get("aspx/sys/person_edit.aspx?id=" + cid);
@@ -112,7 +81,7 @@ public class OrganisationTests
         Assert.Equal("删除成功!", b.Alert());
         Assert.Equal(0, Site.Scalar("select count(*) from t_system_person where id=@i", ("@i", cid)));
 
-        for (int i = 0; i < 6; i++) NewPerson(boss + "x" + i, d);
+        for (int i = 0; i < 6; i++) Site.AddPerson(boss + "x" + i, d);
         b.Get(list);
         b.Post("__EVENTTARGET=gdv", new() { ["__EVENTARGUMENT"] = "Sort$per_id" });
         Assert.True(b.Html.IndexOf(boss + "x5") < b.Html.IndexOf(boss + "x0"));
@@ -126,10 +95,10 @@ public class OrganisationTests
     public void ImportStaff()
     {
         var b = Browser.Login();
-        string p1 = "i" + Uid(), p2 = "i" + Uid(), dup = "i" + Uid(), dn = "导入部" + Uid();
-        NewPerson(dup, 1);
+        string p1 = "i" + Site.Uid(), p2 = "i" + Site.Uid(), dup = "i" + Site.Uid(), dn = "导入部" + Site.Uid();
+        Site.AddPerson(dup, 1);
         b.Get("aspx/sys/imp_person_grid.aspx");
-        string file = Xlsx("Sheet1", new[] { "per_id", "per_name", "sex", "dept", "duty", "work_time", "pwd" },
+        string file = Site.Xlsx("Sheet1", new[] { "per_id", "per_name", "sex", "dept", "duty", "work_time", "pwd" },
             new[] { p1, "甲", "男", dn, "职员", "2020-01-02", "1" }, new[] { dup, "重复", "男", dn, "", "", "" }, new[] { p2, "乙", "女", dn, "", "", "2" });
         b.Post("btn_imp", null, new() { ["fileup"] = file });
         Assert.Equal("数据成功上传2条,有1条失败！分别在第,2行,请整理出失败的数据重新导入！", b.Alert());
@@ -141,10 +110,10 @@ public class OrganisationTests
     public void Pick()
     {
         var b = Browser.Login();
-        string boss = "b" + Uid(), clerk = "k" + Uid();
-        int top = NewDept("总部" + Uid()), d = NewDept("分部" + Uid(), top);
-        NewPerson(boss, d, 2, "right");
-        NewPerson(clerk, d, 3);
+        string boss = "b" + Site.Uid(), clerk = "k" + Site.Uid();
+        int top = Site.NewDept("总部" + Site.Uid()), d = Site.NewDept("分部" + Site.Uid(), top);
+        Site.AddPerson(boss, d, 2, "right");
+        Site.AddPerson(clerk, d, 3);
         b.Get("aspx/frm_dept_manager.aspx?flag=3");
         Assert.Contains("src=\"department.aspx?flag=3\"", b.Html);
         b.Get("aspx/department.aspx?flag=3");
@@ -179,11 +148,11 @@ public class OrganisationTests
         b.Get("aspx/sys/person_edit.aspx?id=&deptid=1&deptname=x");
         b.Post("btn_save", new() { ["tb_per_id"] = "", ["tb_per_name"] = "n" });
         Assert.Equal("员工编号不能为空!", b.Alert());
-        b.Post("btn_save", new() { ["tb_per_id"] = "e" + Uid(), ["tb_per_name"] = "" });
+        b.Post("btn_save", new() { ["tb_per_id"] = "e" + Site.Uid(), ["tb_per_name"] = "" });
         Assert.Equal("员工姓名不能为空!", b.Alert());
 
         b.Get("aspx/sys/imp_person_grid.aspx");
-        b.Post("btn_imp", null, new() { ["fileup"] = Xlsx("人员", new[] { "per_id" }, new[] { "x" + Uid() }) });
+        b.Post("btn_imp", null, new() { ["fileup"] = Site.Xlsx("人员", new[] { "per_id" }, new[] { "x" + Site.Uid() }) });
         Assert.Equal("Excel工作表名称必须为‘sheet1’", b.Alert());
     }
 }

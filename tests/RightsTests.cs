@@ -7,12 +7,10 @@ using Xunit;
 [Collection("site")]
 public class RightsTests
 {
-    static string New() => "r" + Guid.NewGuid().ToString("N").Substring(0, 8);
-
     // A new role without rights; its name is its code.
     static int Role(out string code)
     {
-        string c = code = New();
+        string c = code = "r" + Site.Uid();
         Site.Exec("insert into t_system_baseinfo(info_type,info_code,info_name,sort_id) values('角色类型',@c,@c,9)", ("@c", c));
         return Convert.ToInt32(Site.Scalar("select id from t_system_baseinfo where info_code=@c", ("@c", c)));
     }
@@ -20,9 +18,8 @@ public class RightsTests
     // A new employee (password "p1") in the given role, or in a new role without rights (one can't log in without a role).
     static string Person(int role = 0)
     {
-        string id = New();
-        Site.Exec("insert into t_system_person(per_id,per_name,dept_id,pwd) values(@p,@p,1,'p1')", ("@p", id));
-        Site.Exec("insert into t_system_role_user(role_id,per_id) values(@r,@p)", ("@r", role > 0 ? role : Role(out _)), ("@p", id));
+        string id = "r" + Site.Uid();
+        Site.AddPerson(id, role: role > 0 ? role : Role(out _), pwd: "p1");
         return id;
     }
 
@@ -108,7 +105,7 @@ public class RightsTests
     [Fact]
     public void RenamedMenuEntryShowsInTheMenu()
     {
-        string name = New();
+        string name = "r" + Site.Uid();
         Site.Exec("insert into t_system_menu(menu_name,url,parent_id,sort_id) values(@n,'../aspx/changepassword.aspx',1,99)", ("@n", name));
         int id = Convert.ToInt32(Site.Scalar("select id from t_system_menu where menu_name=@n", ("@n", name)));
         Site.Exec("insert into t_system_role_right(role_id,menu_id,if_modify,if_query) values(1,@m,1,1)", ("@m", id));
@@ -125,7 +122,7 @@ public class RightsTests
     [Fact]
     public void LookupValueAddedEditedInTheGridAndDeleted()
     {
-        string code = New();
+        string code = "r" + Site.Uid();
         var b = Browser.Login();
         Assert.Contains("baseinfo.aspx", b.Get("aspx/sys/frm_baseinfo.aspx?menuId=17"));
         Assert.Contains("fieldinfo.aspx?typeId=" + Uri.EscapeDataString("婚姻状况"), b.Get("aspx/sys/baseinfo.aspx"));
@@ -136,7 +133,7 @@ public class RightsTests
         b.Get("aspx/sys/fieldinfo_modify.aspx?id=&typeid=婚姻状况");
         b.Post("btnsave", new() { ["tb_sort_id"] = "3", ["tb_info_code"] = code, ["tb_info_name"] = "离异" });
         Assert.Equal("保存成功!", b.Alert());
-        string id = Site.Scalar("select id from t_system_baseinfo where info_type='婚姻状况' and info_code=@c", ("@c", code)).ToString();
+        string id = Site.Id("select id from t_system_baseinfo where info_type='婚姻状况' and info_code=@c", ("@c", code));
         b.Get("aspx/sys/fieldinfo.aspx?typeId=婚姻状况");
         b.Post("btn_modify", new() { [Box(b, "离异")] = "丧偶" });
         Assert.Equal("全部更新成功!", b.Alert());

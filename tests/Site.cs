@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -57,11 +58,39 @@ public class Site : IDisposable
         return cmd.ExecuteScalar();
     }
 
-    /// <summary>Adds a person in department 1 with the role of the given code (system, manager, common).</summary>
-    public static void AddPerson(string perid, string name, string role = "common", string pwd = "1")
+    /// <summary>8 random hex digits, to keep names unique.</summary>
+    public static string Uid() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+    /// <summary>The query's first value as text.</summary>
+    public static string Id(string sql, params (string, object)[] pars) => Scalar(sql, pars).ToString();
+
+    /// <summary>Adds a department under the parent and returns its id.</summary>
+    public static int NewDept(string name, int parent = 0)
     {
-        Exec("insert into t_system_person(per_id,per_name,dept_id,pwd,manager_dept_id,manager_per_id) values(@p,@n,1,@w,'','')", ("@p", perid), ("@n", name), ("@w", pwd));
-        Exec("insert into t_system_role_user(role_id,per_id) select id,@p from t_system_baseinfo where info_type='角色类型' and info_code=@r", ("@p", perid), ("@r", role));
+        Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(@p,@n,1)", ("@p", parent), ("@n", name));
+        return Convert.ToInt32(Scalar("select id from t_system_department where dept_name=@n", ("@n", name)));
+    }
+
+    /// <summary>Adds a person (named by their id unless a name is given) with the role of the given id
+    /// (1 system, 2 manager, 3 common; 0 none).</summary>
+    public static void AddPerson(string perid, int dept = 1, int role = 3, string pwd = "pw", string name = null, string managerDept = "", string managerPer = "", string workTime = null)
+    {
+        Exec("insert into t_system_person(per_id,per_name,sex,dept_id,pwd,manager_dept_id,manager_per_id,work_time) values(@p,@n,'男',@d,@w,@md,@mp,@t)",
+            ("@p", perid), ("@n", name ?? perid), ("@d", dept), ("@w", pwd), ("@md", managerDept), ("@mp", managerPer), ("@t", workTime));
+        if (role > 0) Exec("insert into t_system_role_user(role_id,per_id) values(@r,@p)", ("@r", role), ("@p", perid));
+    }
+
+    /// <summary>A workbook with one sheet of text cells, the first row being the header.</summary>
+    public static string Xlsx(string sheet, params string[][] rows)
+    {
+        string path = Path.Combine(Path.GetTempPath(), Uid() + ".xlsx");
+        using var z = ZipFile.Open(path, ZipArchiveMode.Create);
+        void Put(string n, string s) { using var w = new StreamWriter(z.CreateEntry(n).Open()); w.Write(s); }
+        const string R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships", M = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+        Put("xl/workbook.xml", $"<workbook xmlns=\"{M}\" xmlns:r=\"{R}\"><sheets><sheet name=\"{sheet}\" sheetId=\"1\" r:id=\"s\"/></sheets></workbook>");
+        Put("xl/_rels/workbook.xml.rels", $"<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"s\" Type=\"{R}/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
+        Put("xl/worksheets/sheet1.xml", $"<worksheet xmlns=\"{M}\"><sheetData>" + string.Concat(rows.Select(r => "<row>" + string.Concat(r.Select(v => $"<c t=\"inlineStr\"><is><t>{v}</t></is></c>")) + "</row>")) + "</sheetData></worksheet>");
+        return path;
     }
 
     public static void Exec(string sql, params (string, object)[] pars)

@@ -8,23 +8,6 @@ using Xunit;
 [Collection("site")]
 public class StatisticsTests
 {
-    static string Uid() => Guid.NewGuid().ToString("N").Substring(0, 8);
-
-    static string Id(string sql, params (string, object)[] pars) => Site.Scalar(sql, pars).ToString();
-
-    static string NewDept(string name, string parent = "0")
-    {
-        Site.Exec("insert into t_system_department(parent_id,dept_name,sort_id) values(@p,@n,1)", ("@p", parent), ("@n", name));
-        return Id("select id from t_system_department where dept_name=@n", ("@n", name));
-    }
-
-    static void NewPerson(string perid, string dept, int role = 0, string managerDept = "", string managerPer = "")
-    {
-        Site.Exec("insert into t_system_person(per_id,per_name,sex,dept_id,pwd,manager_dept_id,manager_per_id) values(@i,@i,'男',@d,'pw',@md,@mp)",
-            ("@i", perid), ("@d", dept), ("@md", managerDept), ("@mp", managerPer));
-        if (role > 0) Site.Exec("insert into t_system_role_user(role_id,per_id) values(@r,@i)", ("@r", role), ("@i", perid));
-    }
-
     static void Leave(string perid, string hd, string s, string e, double days, string reason, int state = 3) =>
         Site.Exec("insert into t_holiday_apply(per_id,dept_id,hd_id,apply_date,s_date,e_date,apply_days,approve_days,real_days,reason,approve_state) select @p,dept_id,@h,@s,@s,@e,@d,@d,@d,@r,@st from t_system_person where per_id=@p",
             ("@p", perid), ("@h", hd), ("@s", s), ("@e", e), ("@d", days), ("@r", reason), ("@st", state));
@@ -40,13 +23,13 @@ public class StatisticsTests
     [Fact]
     public void MonthlyAttendanceTally()
     {
-        string u = Uid(), a = "ta" + u, c = "tb" + u, ym = "2029-03", dname = "统计部" + u;
-        string dept = NewDept(dname);
-        NewPerson(a, dept);
-        NewPerson(c, dept);
+        string u = Site.Uid(), a = "ta" + u, c = "tb" + u, ym = "2029-03", dname = "统计部" + u;
+        int dept = Site.NewDept(dname);
+        Site.AddPerson(a, dept);
+        Site.AddPerson(c, dept);
         Site.Exec("insert into t_kq_class(class_name,card_type,on_time,off_time) values(@n,0,'09:00','18:00')", ("@n", "统计班" + u));
         Site.Exec("insert into t_kq_class(class_name,card_type,on_time,off_time) values(@n,0,'','')", ("@n", "统计休" + u));
-        string work = Id("select id from t_kq_class where class_name=@n", ("@n", "统计班" + u)), rest = Id("select id from t_kq_class where class_name=@n", ("@n", "统计休" + u));
+        string work = Site.Id("select id from t_kq_class where class_name=@n", ("@n", "统计班" + u)), rest = Site.Id("select id from t_kq_class where class_name=@n", ("@n", "统计休" + u));
         Site.Exec("insert into t_kq_feast(feast_name,feast_date) values('统计节','2029-03-07')");
         void Arrange(string p, int day, string cls) => Site.Exec("insert into t_kq_arrange_class(per_id,ac_date,class_id) values(@p,@d,@c)", ("@p", p), ("@d", $"2029-03-{day:00}"), ("@c", cls));
         void Punch(string p, int day, string on, string off) => Site.Exec("insert into t_kq_attend_day(per_id,kq_date,first_card,last_card) values(@p,@d,@on,@off)", ("@p", p), ("@d", $"2029-03-{day:00}"), ("@on", on), ("@off", off));
@@ -65,7 +48,7 @@ public class StatisticsTests
 
         var b = Browser.Login();
         b.Get("aspx/tj/attend_month_tj.aspx?menuId=41");
-        b.Post("btn_tj", new() { ["txtsdate"] = ym, ["hd_dept_id"] = dept, ["tb_dept"] = dname });
+        b.Post("btn_tj", new() { ["txtsdate"] = ym, ["hd_dept_id"] = dept.ToString(), ["tb_dept"] = dname });
         Assert.Equal("统计完成!", b.Alert());
         var rows = Rows(b.Html);
         Assert.Contains($"1|{a}|{a}|{ym}|{dname}|5|3|1|1|1", rows);
@@ -76,15 +59,15 @@ public class StatisticsTests
     [Fact]
     public void MonthlyAttendanceSearchAndExport()
     {
-        string u = Uid(), a = "sa" + u, x = "sx" + u, ym = "2029-04", dname = "查询部" + u;
-        string dept = NewDept(dname), sub = NewDept("查询子部" + u, dept);
-        NewPerson(a, sub);
-        NewPerson(x, NewDept("他部" + u));
+        string u = Site.Uid(), a = "sa" + u, x = "sx" + u, ym = "2029-04", dname = "查询部" + u;
+        int dept = Site.NewDept(dname), sub = Site.NewDept("查询子部" + u, dept);
+        Site.AddPerson(a, sub);
+        Site.AddPerson(x, Site.NewDept("他部" + u));
         Month(a, ym); Month(x, ym);
 
         var b = Browser.Login();
         b.Get("aspx/tj/attend_month_tj.aspx?menuId=41");
-        b.Post("btnSearch", new() { ["txtsdate"] = ym, ["hd_dept_id"] = dept, ["tb_dept"] = dname, ["ddl_tj"] = "p.per_name", ["tb_value"] = u });
+        b.Post("btnSearch", new() { ["txtsdate"] = ym, ["hd_dept_id"] = dept.ToString(), ["tb_dept"] = dname, ["ddl_tj"] = "p.per_name", ["tb_value"] = u });
         var rows = Rows(b.Html);
         Assert.Contains($"1|{a}|{a}|{ym}|查询子部{u}|20|19|1|0|1", rows);
         Assert.DoesNotContain(rows, r => r.Contains(x));
@@ -99,8 +82,8 @@ public class StatisticsTests
     [Fact]
     public void MonthlyLeaveAndDetail()
     {
-        string u = Uid(), p = "lm" + u;
-        NewPerson(p, NewDept("请假部" + u));
+        string u = Site.Uid(), p = "lm" + u;
+        Site.AddPerson(p, Site.NewDept("请假部" + u));
         Leave(p, "1", "2029-05-06 09:00:00", "2029-05-07 18:00:00", 2, "年假一" + u);
         Leave(p, "1", "2029-05-20 09:00:00", "2029-05-20 18:00:00", 1, "年假二" + u);
         Leave(p, "2", "2029-05-21 09:00:00", "2029-05-21 13:00:00", 0.5, "事假一" + u);
@@ -123,11 +106,11 @@ public class StatisticsTests
     [Fact]
     public void AnnualLeaveAndDetail()
     {
-        string u = Uid(), p = "hy" + u, wed = "婚假" + u;
-        NewPerson(p, NewDept("年度部" + u));
+        string u = Site.Uid(), p = "hy" + u, wed = "婚假" + u;
+        Site.AddPerson(p, Site.NewDept("年度部" + u));
         // a new leave type, whose column t_holiday_tj does not have yet
         Site.Exec("insert into t_holiday_set(hd_name,limit_days,limit_num,flow_id,sort_id,info_code) select @n,0,0,8,9,'r'+cast(isnull(max(cast(substring(info_code,2,3) as int)),0)+1 as varchar(10)) from t_holiday_set", ("@n", wed));
-        string hd = Id("select id from t_holiday_set where hd_name=@n", ("@n", wed));
+        string hd = Site.Id("select id from t_holiday_set where hd_name=@n", ("@n", wed));
         Leave(p, "1", "2029-06-04 09:00:00", "2029-06-05 18:00:00", 2, "六月年假" + u);
         Leave(p, "1", "2029-07-02 09:00:00", "2029-07-02 18:00:00", 1, "七月年假" + u);
         Leave(p, hd, "2029-07-09 09:00:00", "2029-07-11 18:00:00", 3, "七月婚假" + u);
@@ -155,8 +138,8 @@ public class StatisticsTests
     [Fact]
     public void LeaveCoveringADate()
     {
-        string u = Uid(), p = "hr" + u;
-        NewPerson(p, NewDept("覆盖部" + u));
+        string u = Site.Uid(), p = "hr" + u;
+        Site.AddPerson(p, Site.NewDept("覆盖部" + u));
         Leave(p, "1", "2029-08-10 09:00:00", "2029-08-12 18:00:00", 3, "覆盖" + u);
         var b = Browser.Login();
         Assert.Contains("覆盖" + u, b.Get($"aspx/tj/holiday_apply_record.aspx?userid={p}&date1=2029-08-11&flag=0"));
@@ -168,12 +151,12 @@ public class StatisticsTests
     [Fact]
     public void ScopeAndErrors()
     {
-        string u = Uid(), m = "mm" + u, e = "me" + u, y = "my" + u, x = "mx" + u, ym = "2029-09";
-        string dept = NewDept("经理部" + u), sub = NewDept("经理子部" + u, dept), other = NewDept("别部" + u);
-        NewPerson(m, dept, 2, dept, y);
-        NewPerson(e, sub, 3);
-        NewPerson(y, other);
-        NewPerson(x, other);
+        string u = Site.Uid(), m = "mm" + u, e = "me" + u, y = "my" + u, x = "mx" + u, ym = "2029-09";
+        int dept = Site.NewDept("经理部" + u), sub = Site.NewDept("经理子部" + u, dept), other = Site.NewDept("别部" + u);
+        Site.AddPerson(m, dept, 2, managerDept: dept.ToString(), managerPer: y);
+        Site.AddPerson(e, sub);
+        Site.AddPerson(y, other);
+        Site.AddPerson(x, other);
         foreach (var p in new[] { m, e, y, x })
         {
             Month(p, ym);

@@ -83,7 +83,7 @@ public class SystemTests
     [Fact]
     public void BackupInitialiseRestoreAndDelete()
     {
-        string name = "sysset" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        string name = "sysset" + Site.Uid();
         var b = Open("backup.aspx");
         b.Post("backupButton", new() { ["pathTextBox"] = name });
         Assert.Contains("备份成功", b.Html);
