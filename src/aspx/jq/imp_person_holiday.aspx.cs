@@ -56,15 +56,6 @@ namespace selraria.aspx.jq
                     return;
                 }
 
-                string str_connExcel = "";
-                if (fExt == ".xls")
-                {
-                    str_connExcel = "Provider = Microsoft.Jet.OLEDB.4.0 ; Data Source ='" + upFileName + "';Extended Properties='Excel 8.0;HDR=Yes;IMEX=1'";
-                }
-                else
-                {
-                    str_connExcel = "Provider = Microsoft.ACE.OLEDB.12.0 ; Data Source ='" + upFileName + "';Extended Properties='Excel 12.0;HDR=Yes;IMEX=1'";
-                }
                 ExcelDataReader.IExcelDataReader conn;
                 try
                 {
@@ -78,19 +69,16 @@ namespace selraria.aspx.jq
                 DataTable dt_excelSheetName = new DataTable();
                 dt_excelSheetName.Columns.Add("TABLE_NAME");
                 dt_excelSheetName.Rows.Add(conn.Name + "$");
-                conn.Close();
                 
                 
                 if (dt_excelSheetName.Rows[0]["TABLE_NAME"].ToString().ToLower() != "sheet1$")
                 {
+                    conn.Close();
                     ShowMessage("Excel工作表名称必须为‘sheet1’");
                     return;
                 }
                 //获取与某个特定Excel表格中的内容
-                string str_sql = "select * from [Sheet1$]";
-                //初始化适配器
-
-                ExcelDataReader.IExcelDataReader excel_adapter = ExcelDataReader.ExcelReaderFactory.CreateReader(System.IO.File.OpenRead(upFileName));
+                ExcelDataReader.IExcelDataReader excel_adapter = conn;
                 DataSet dt_excelContent = new DataSet();
 
                 //在try里检查导入的文件格式 try内检查是否发生异常 因为初始化适配器的时候不会检查格式的正确性
