@@ -77,6 +77,12 @@ public class MainFrameTests
             .Select(File.ReadAllText).Single(m => m.Contains("forgot@localhost"));
         string body = mail.Replace("\r", "").Split("\n\n")[1].Trim();
         Assert.Contains("admin 登录密码", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(body)));
+        // Without a system mailbox the message says so.
+        object email = Site.Scalar("select email from t_system_info");
+        Site.Exec("update t_system_info set email=''");
+        b.Post("btn_pwd", new() { ["tb_perid"] = "admin", ["tb_email"] = "forgot@localhost", ["AuthCode1"] = b.Captcha() });
+        Site.Exec("update t_system_info set email=@e", ("@e", email));
+        Assert.Equal("请联系管理员检查系统邮箱设置!", b.Alert());
     }
 
     [Fact]

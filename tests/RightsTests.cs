@@ -135,6 +135,8 @@ public class RightsTests
         Assert.Equal("保存成功!", b.Alert());
         string id = Site.Id("select id from t_system_baseinfo where info_type='婚姻状况' and info_code=@c", ("@c", code));
         b.Get("aspx/sys/fieldinfo.aspx?typeId=婚姻状况");
+        // A double-click edit returns to this type's list.
+        Assert.Contains($"Ondbclk('sys/fieldinfo_modify.aspx','{id}','450px','250px','fieldinfo.aspx?typeId=婚姻状况')", WebUtility.HtmlDecode(b.Html));
         b.Post("btn_modify", new() { [Box(b, "离异")] = "丧偶" });
         Assert.Equal("全部更新成功!", b.Alert());
         Assert.Equal("丧偶", Site.Scalar("select info_name from t_system_baseinfo where id=" + id));

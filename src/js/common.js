@@ -1,6 +1,6 @@
 // 公用脚本: the client functions the code-behind writes calls to.
 // Dialogs open with window.open (no showModalDialog); what a dialog leaves in
-// window.returnValue reaches the opener's callback when the dialog closes.
+// window.returnValue reaches the opener as it is set, for its callback when the dialog closes.
 var appRoot = document.currentScript ? document.currentScript.src.replace(/js\/common\.js.*$/, '') : '/';
 
 // 单击行: 记下行的值, 加亮该行
@@ -51,7 +51,10 @@ function Ondbclk(url, id, w, h, returnPage) {
     ShowModal(url, w, h, returnPage);
 }
 
-// 对话框里的页面: 把 returnValue 交给打开它的窗口
-window.addEventListener('pagehide', function () {
-    if (window.returnValue !== undefined && window.top.opener) window.top.opener.dialogReturn = window.returnValue;
-});
+// 对话框里的页面: returnValue 一经设置即交给打开它的窗口
+(function (value) {
+    Object.defineProperty(window, 'returnValue', { configurable: true, get: function () { return value; }, set: function (v) {
+        value = v;
+        if (window.top.opener) window.top.opener.dialogReturn = v;
+    } });
+})();

@@ -82,7 +82,7 @@ namespace selraria.aspx.sys
             }
             catch
             {
-                msg = "请联系管理员检查系统邮箱设置!";
+                msg = "alert('请联系管理员检查系统邮箱设置!')";
                 return;
             }
         }
