@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [Collection("site")]
@@ -18,6 +20,11 @@ public class AttendanceTests
         b.Get("aspx/kq/class_set_edit.aspx?menuId=31");
         b.Post("btnSave", Shift("白班T", "09:00", "18:00"));
         Assert.Equal("保存成功!", b.Alert());
+        // A second save on the same form updates the new shift.
+        b.Post("btnSave", new() { ["tb_off_time"] = "18:30" });
+        Assert.Equal("修改成功!", b.Alert());
+        string id = Site.Id("select id from t_kq_class where class_name='白班T'");
+        Assert.Equal("18:30", Site.Id("select off_time from t_kq_class where id=" + id));
         b.Get("aspx/kq/class_set_edit.aspx?menuId=31");
         var two = Shift("两头班T", "08:00", "12:00");
         two["card_type"] = "rdbtn2";
@@ -26,9 +33,9 @@ public class AttendanceTests
         Assert.Equal("保存成功!", b.Alert());
         Assert.Equal("1", Site.Id("select card_type from t_kq_class where class_name='两头班T'"));
         Assert.Equal("14:00", Site.Id("select on_time1 from t_kq_class where class_name='两头班T'"));
-        string id = Site.Id("select id from t_kq_class where class_name='白班T'");
-        b.Get("aspx/kq/class_set_edit.aspx?menuId=31&id=" + id);
-        Assert.Equal("18:00", b.Fields()["tb_off_time"]);
+        Assert.Contains($"href=\"class_set_edit.aspx?id={id}\">白班T<", b.Html);
+        b.Get("aspx/kq/class_set_edit.aspx?id=" + id);
+        Assert.Equal("18:30", b.Fields()["tb_off_time"]);
         b.Post("btnSave", new() { ["tb_off_time"] = "17:30" });
         Assert.Equal("修改成功!", b.Alert());
         Assert.Equal("17:30", Site.Id("select off_time from t_kq_class where id=" + id));
@@ -88,11 +95,14 @@ public class AttendanceTests
     [Fact]
     public void StaffByDepartment()
     {
-        int top = Site.NewDept("考勤部T", 1), sub = Site.NewDept("考勤组T", top);
+        int top = Site.NewDept("考勤部T"), sub = Site.NewDept("考勤组T", top);
         Site.Exec("insert into t_system_person(per_id,per_name,sex,dept_id,duty,pwd) values('kq01','甲考勤','男',@d,'职员','1')", ("@d", top));
         Site.Exec("insert into t_system_person(per_id,per_name,sex,dept_id,duty,pwd) values('kq02','乙考勤','女',@d,'职员','1')", ("@d", sub));
         var b = Browser.Login();
-        b.Get("aspx/kq/person.aspx?deptid=" + top + "&deptname=考勤部T");
+        foreach (var frames in new[] { "frm_dept_man_class.aspx?menuId=34", "frm_dept_per_class2.aspx?menuId=35", "frm_dept_arrangeclass.aspx?menuId=36" })
+            Assert.Contains("<frame name=\"dept\" src=\"department.aspx\" />", b.Get("aspx/kq/" + frames));
+        string link = Regex.Match(b.Get("aspx/kq/department.aspx"), "href=\"(person\\.aspx\\?deptid=" + top + "&amp;[^\"]*)\" target=\"person\"").Groups[1].Value;
+        b.Get("aspx/kq/" + WebUtility.HtmlDecode(link));
         Assert.Contains("甲考勤", b.Html);
         Assert.Contains("乙考勤", b.Html);
         Assert.True(b.Html.IndexOf("kq01") < b.Html.IndexOf("kq02"));

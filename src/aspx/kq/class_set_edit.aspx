@@ -32,5 +32,8 @@
 <asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" />
 <asp:Button ID="Button1" runat="server" Text="关闭" CausesValidation="false" OnClientClick="window.close();return false;" />
 </form>
+<% foreach (System.Data.DataRow r in con.getdataset("select id,class_name from t_kq_class order by sort_id").Tables[0].Rows) { %>
+<a href="class_set_edit.aspx?id=<%= r["id"] %>"><%: r["class_name"] %></a><br />
+<% } %>
 </body>
 </html>

@@ -293,6 +293,7 @@ namespace selraria.aspx.kq
 					con.executesql(sql);
 					ShowMessage("保存成功!");
 					isnew=false;
+					id=con.sql_excutescan("select max(id) from t_kq_class").ToString();
 				}
 				catch
 				{
