@@ -92,6 +92,6 @@ insert into t_kq_class(class_name,sort_id,card_type,on_type,on_time,on_s_time,on
 insert into t_kq_class(class_name,sort_id,card_type,on_type,on_time,on_s_time,on_e_time,off_type,off_time,off_s_time,off_e_time,on_type1,on_time1,on_s_time1,on_e_time1,off_type1,off_time1,off_s_time1,off_e_time1) values('节日',3,0,0,'','','',0,'','','',0,'','','',0,'','','')
 insert into t_kq_class(class_name,sort_id,card_type,on_type,on_time,on_s_time,on_e_time,off_type,off_time,off_s_time,off_e_time,on_type1,on_time1,on_s_time1,on_e_time1,off_type1,off_time1,off_s_time1,off_e_time1) values('正常班',1,0,0,'09:00','07:00','10:00',0,'18:00','17:00','23:00',0,'09:00','07:00','10:00',0,'18:00','17:00','23:00')
 GO
-insert into t_system_menu(menu_name,url,parent_id,sort_id) values('审批流程','../aspx/jq/flow_grid.aspx',2,8)
-insert into t_system_role_right(role_id,menu_id,if_modify,if_query) select 1,id,1,1 from t_system_menu where url='../aspx/jq/flow_grid.aspx'
+insert into t_system_menu(menu_name,url,parent_id,sort_id) values('审批流程','../aspx/jq/flow_list.aspx',2,8)
+insert into t_system_role_right(role_id,menu_id,if_modify,if_query) select 1,id,1,1 from t_system_menu where url='../aspx/jq/flow_list.aspx'
 GO

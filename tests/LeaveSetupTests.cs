@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -22,6 +23,11 @@ public class LeaveSetupTests
         Assert.Equal("增加成功!", b.Alert());
         string id = HdId(name);
         Assert.Matches("^r\\d+$", Site.Scalar("select info_code from t_holiday_set where id=" + id).ToString());
+        // A second save on the same form updates the new type.
+        b.Post("btnSave", new() { ["tb_limit_days"] = "4" });
+        Assert.Equal("修改成功!", b.Alert());
+        Assert.Equal(4, Convert.ToDouble(Site.Scalar("select limit_days from t_holiday_set where id=" + id)));
+        Assert.Contains($"href=\"holiday_set_edit.aspx?id={id}\">{name}<", b.Html);
         Assert.Contains(">" + name + "<", b.Get("aspx/jq/holiday_apply_edit.aspx"));
 
         b.Get("aspx/jq/holiday_set_edit.aspx?id=" + id);
@@ -39,7 +45,11 @@ public class LeaveSetupTests
         string Flow(string n) { Site.Exec("insert into t_system_baseinfo(info_type,info_name,info_code,sort_id) values('审批流程',@n,@n,99)", ("@n", n)); return Site.Id("select id from t_system_baseinfo where info_name=@n", ("@n", n)); }
         string flow = Flow(fname), target = Flow(fname + "复制");
         string role = Site.Id("select id from t_system_baseinfo where info_type='角色类型' and info_code='manager'");
-        string grid = "aspx/jq/flow_grid.aspx?menuId=" + Menu("jq/flow_grid.aspx") + "&flowid=" + flow + "&flowname=" + Uri.EscapeDataString(fname);
+        // The menu's list of flows links to each flow's steps.
+        string list = b.Get("aspx/jq/flow_list.aspx?menuId=" + Menu("jq/flow_list.aspx"));
+        b.Get("aspx/jq/" + WebUtility.HtmlDecode(Regex.Match(list, "href=\"([^\"]*)\">请假审批流程<").Groups[1].Value));
+        Assert.Equal(6, b.Fields().Keys.Count(k => k.EndsWith("tb_condition")));
+        string grid = "aspx/jq/" + WebUtility.HtmlDecode(Regex.Match(list, "href=\"(flow_grid\\.aspx\\?flowid=" + flow + "&amp;flowname=[^\"]*)\">" + fname + "<").Groups[1].Value);
         b.Get(grid);
         b.Post("Pager1$btn_add");
         Assert.Contains("OpenModal('../ShowModal.aspx?url=jq/flow_edit.aspx?flowid=" + flow + "&id=", b.Html);
@@ -85,8 +95,13 @@ public class LeaveSetupTests
         var b = Browser.Login();
         b.Get("aspx/jq/person_holiday_edit.aspx?menuId=" + Menu("jq/person_holiday_edit.aspx"));
         Assert.Equal(Year, b.Fields()["tb_year"]);
-        b.Post("btnSave", new() { ["tb_per_name"] = p, ["hd1"] = p, ["ddl_hd_type"] = HdId("事假"), ["tb_limit_day"] = "10" });
+        b.Post("btnSave", new() { ["tb_per_name"] = p, ["hd1"] = p, ["ddl_hd_type"] = HdId("事假"), ["tb_limit_day"] = "8" });
         Assert.Equal("保存成功！", b.Alert());
+        // A second save on the same form updates the new entitlement.
+        b.Post("btnSave", new() { ["tb_limit_day"] = "10" });
+        Assert.Equal("修改成功!", b.Alert());
+        string id = Site.Id("select id from t_person_holiday where per_id=@p", ("@p", p));
+        Assert.Contains($"href=\"person_holiday_edit.aspx?id={id}\">{p} {Year} 事假<", b.Html);
 
         var home = Browser.Login(p, "pw");
         home.Get("frame/content.aspx");
@@ -117,11 +132,15 @@ public class LeaveSetupTests
         string p = "nx" + Site.Uid();
         Site.AddPerson(p + "a", workTime: "2028-03-01"); Site.AddPerson(p + "b", workTime: "2016-05-01"); Site.AddPerson(p + "c", workTime: "2032-02-01");
         var b = Browser.Login();
+        // The import page's 生成年休假 button requests this address.
+        Assert.Contains("'holiday.aspx?method=nxj&nian=' + ", b.Get("aspx/jq/imp_person_holiday.aspx?menuId=" + Menu("jq/imp_person_holiday.aspx")));
         Assert.StartsWith("{\"type\":\"success\"", b.Get("aspx/jq/holiday.aspx?method=nxj&nian=2031"));
         double Days(string id) => Convert.ToDouble(Site.Scalar("select hd_days from t_person_holiday where nian='2031' and per_id=@p and hd_id=" + HdId("年休假"), ("@p", id)));
         Assert.Equal(5, Days(p + "a"));
         Assert.Equal(10, Days(p + "b"));
         Assert.Equal(0, Days(p + "c"));
+        var home = Browser.Login(p + "b", "pw");
+        Assert.Matches("<td>年休假</td><td>2031</td><td>10(\\.0+)?</td>", home.Get("frame/content.aspx"));
         Assert.Equal(0, Convert.ToInt32(Site.Scalar("select count(*) from t_person_holiday where nian='2031' and per_id='admin'")));
     }
 
@@ -130,9 +149,9 @@ public class LeaveSetupTests
     {
         var b = new Browser();
         b.Get("aspx/jq/WebForm1.aspx");
-        b.Post("Button1", new() { ["tb1"] = "2026-12-14 08:30", ["tb2"] = "2026-12-15 12:00" });
-        Assert.Equal("1天4小时", b.Fields()["tb3"]);
-        Assert.Equal("1.57", b.Fields()["tb4"]);
+        b.Post("Button1", new() { ["tb1"] = "2026-03-02 16:00", ["tb2"] = "2026-03-03 10:00" });
+        Assert.Equal("0天3小时", b.Fields()["tb3"]);
+        Assert.Equal("0.42", b.Fields()["tb4"]);
     }
 
     [Fact]

@@ -40,7 +40,7 @@ namespace selraria.aspx.jq
 			TimeSpan tx2=new TimeSpan();
 
 			TimeSpan subtrct = t2.Subtract(t1);
-			int d = subtrct.Days;
+			int d = (t2.Date - t1.Date).Days;
 			if (d==0)
 			{
 				if (ts1 < out1) 

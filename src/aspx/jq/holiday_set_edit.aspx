@@ -12,5 +12,8 @@
 <asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" />
 <asp:Button ID="Button1" runat="server" Text="关闭" OnClientClick="window.top.close();return false;" />
 </form>
+<% foreach (System.Data.DataRow r in con.getdataset("select id,hd_name from t_holiday_set order by sort_id").Tables[0].Rows) { %>
+<a href="holiday_set_edit.aspx?id=<%= r["id"] %>"><%: r["hd_name"] %></a><br />
+<% } %>
 </body>
 </html>

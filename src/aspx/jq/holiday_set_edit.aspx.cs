@@ -156,6 +156,7 @@ namespace selraria.aspx.jq
 					con.executesql(sql);
 					JavaScript_msg("alert('增加成功!');window.close();");
 					isnew=false;
+					id=con.sql_excutescan("select max(id) from t_holiday_set").ToString();
 				}
 				catch(Exception)
 				{

@@ -7,7 +7,16 @@
 <input type="file" id="fileup" runat="server" />
 <asp:Button ID="btn_imp" runat="server" Text="导入" OnClick="btn_imp_Click" />
 <asp:Button ID="Button1" runat="server" Text="关闭" OnClientClick="window.top.close();return false;" />
-<asp:HyperLink ID="HyperLink1" runat="server" />
+<asp:HyperLink ID="HyperLink1" runat="server" /><br />
+年度：<input type="text" id="nian" /><input type="button" value="生成年休假" onclick="nxj()" />
 </form>
+<script type="text/javascript">
+function nxj() {
+    var x = new XMLHttpRequest();
+    x.open('GET', 'holiday.aspx?method=nxj&nian=' + encodeURIComponent(document.getElementById('nian').value), true);
+    x.onload = function () { alert(JSON.parse(x.responseText).msg); };
+    x.send();
+}
+</script>
 </body>
 </html>

@@ -16,6 +16,9 @@
 <asp:Button ID="btnSave" runat="server" Text="保存" OnClick="btnSave_Click" />
 <asp:Button ID="Button1" runat="server" Text="关闭" OnClientClick="window.top.close();return false;" />
 </form>
+<% foreach (System.Data.DataRow r in con.getdataset("select h.id,p.per_name,h.nian,(select hd_name from t_holiday_set where id=h.hd_id) hd_name from t_person_holiday h,t_system_person p where h.per_id=p.per_id order by h.id").Tables[0].Rows) { %>
+<a href="person_holiday_edit.aspx?id=<%= r["id"] %>"><%: r["per_name"] %> <%: r["nian"] %> <%: r["hd_name"] %></a><br />
+<% } %>
 <script type="text/javascript">
 function selper() {
     ShowModal('select_mul_per.aspx', 600, 450, function (ret) {

@@ -251,10 +251,8 @@ namespace selraria.aspx.jq
                 try
                 {
                     con.executesql(sql);
-                    // After a successful insert the page switches to edit mode but keeps id as "".
-                    // A second Save on the same page then fails the isint(id) check and shows
-                    // "修改失败...!".
                     isnew = false;
+                    this.id = con.sql_excutescan("select max(id) from t_person_holiday").ToString();
                     ShowMessage("保存成功！");
                 }
                 catch { ShowMessage("保存失败...!"); }
