@@ -354,6 +354,10 @@ namespace selraria
             }
             else
             {
+                if (!AuthCode1.IsMatch)
+                {
+                    return;
+                }
                 //验证用户名、密码
                 SQLStr = "select id,per_id,per_name,sex,pwd,dept_id,duty_type,(select dept_name from t_system_department where id=dept_id) deptname,manager_dept_id,manager_per_id  from t_system_person where per_id='" + userid.Replace("'", "''") + "' and pwd='" + pwd.Replace("'", "''") + "'";
                 SqlDataReader dr = con.getdatareader(SQLStr);
@@ -378,10 +382,6 @@ namespace selraria
                         per.If_use = p_if_use;
                         dr.Close();
                         con.sqlcon.Close();
-                        if (!AuthCode1.IsMatch)
-                        {
-                            return;
-                        }
                     }
                     else
                     {

@@ -231,7 +231,7 @@ namespace selraria
         protected void dd()
         {
             string perid = this.Page.Request.Params["perid"];
-            if (perid == "" || perid == null) return;
+            if (perid == "" || perid == null || perid != per.Userid) return;
 
             string sql = "select id,per_id,per_name,sex,pwd,dept_id,duty_type,(select dept_name from t_system_department where id=dept_id) deptname,manager_dept_id,manager_per_id  from t_system_person where per_id='" + SqlText(perid) + "'";
             SqlDataReader dr = con.getdatareader(sql);
@@ -778,7 +778,7 @@ namespace selraria
             }
             catch
             {
-                dr.Close();
+                if (dr != null) dr.Close();
                 con.sqlcon.Close();
             }
 

@@ -25,6 +25,9 @@ public class LoginTests
         Assert.Equal("请输入用户名!", b.Alert());
         b.Post("btn_ok", new() { ["tb_user"] = "admin", ["tb_password"] = "admin", ["AuthCode1"] = "x" + b.Captcha() });
         Assert.EndsWith("default.aspx", b.Url.AbsolutePath);
+        // A wrong code answers the same whether the password is right or not.
+        b.Post("btn_ok", new() { ["tb_user"] = "admin", ["tb_password"] = "wrong", ["AuthCode1"] = "x" + b.Captcha() });
+        Assert.Equal("", b.Alert());
         b.Post("btn_cancel", new() { ["tb_user"] = "admin", ["tb_password"] = "admin" });
         Assert.Equal("", b.Fields()["tb_user"]);
         Assert.Equal("", b.Fields()["tb_password"]);

@@ -72,17 +72,23 @@ public class MainFrameTests
         b.Post("btn_pwd", new() { ["tb_perid"] = "nobody", ["tb_email"] = "nobody@localhost", ["AuthCode1"] = b.Captcha() });
         Assert.Equal("该用户不存在,请重输!", b.Alert());
         b.Post("btn_pwd", new() { ["tb_perid"] = "admin", ["tb_email"] = "forgot@localhost", ["AuthCode1"] = b.Captcha() });
+        Assert.Equal("邮箱不是该用户的邮箱,请重输!", b.Alert());
+        b.Post("btn_pwd", new() { ["tb_perid"] = "admin", ["tb_email"] = "admin@mail.example", ["AuthCode1"] = b.Captcha() });
         Assert.Equal("发送成功!", b.Alert());
         string mail = Directory.GetFiles(site.Mailbox, "*", SearchOption.AllDirectories)
-            .Select(File.ReadAllText).Single(m => m.Contains("forgot@localhost"));
+            .Select(File.ReadAllText).Single(m => m.Contains("admin@mail.example"));
         string body = mail.Replace("\r", "").Split("\n\n")[1].Trim();
         Assert.Contains("admin 登录密码", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(body)));
-        // Without a system mailbox the message says so.
+        // Without a system mailbox, or on a port where no mail server listens, the message says so.
         object email = Site.Scalar("select email from t_system_info");
         Site.Exec("update t_system_info set email=''");
-        b.Post("btn_pwd", new() { ["tb_perid"] = "admin", ["tb_email"] = "forgot@localhost", ["AuthCode1"] = b.Captcha() });
+        b.Post("btn_pwd", new() { ["tb_perid"] = "admin", ["tb_email"] = "admin@mail.example", ["AuthCode1"] = b.Captcha() });
         Site.Exec("update t_system_info set email=@e", ("@e", email));
         Assert.Equal("请联系管理员检查系统邮箱设置!", b.Alert());
+        Site.Exec("update t_system_info set email_port='2'");
+        b.Post("btn_pwd", new() { ["tb_perid"] = "admin", ["tb_email"] = "admin@mail.example", ["AuthCode1"] = b.Captcha() });
+        Site.Exec("update t_system_info set email_port='25'");
+        Assert.Equal("发送失败,请联系管理员!", b.Alert());
     }
 
     [Fact]
@@ -99,5 +105,6 @@ public class MainFrameTests
         Assert.Equal(3, rows.Count);
         Assert.Contains("mf_exp1", rows[1] + rows[2]);
         Assert.Contains("导出乙", rows[1] + rows[2]);
+        Assert.Contains("&lt;b&gt;人员&lt;/b&gt;", b.Get("aspx/ExpExcel.aspx?Tit=人员信息&title=<b>人员</b>"));
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -128,8 +130,10 @@ public class OrganisationTests
         Assert.DoesNotContain(clerk, b.Html);
 
         b.Get("aspx/selectper_pwd.aspx?deptid=" + d);
-        var row = Regex.Match(b.Html, "onclk\\(&#39;gv&#39;,&#39;" + boss + "&#39;,&#39;(.*?)&#39;,&#39;(.*?)&#39;\\)");
-        var pick = new Dictionary<string, string> { ["hd_id"] = boss, ["hd_name"] = row.Groups[1].Value, ["hd_pwd"] = row.Groups[2].Value, ["tb_pwd"] = "wrong" };
+        // The stored password stays on the server, which alone checks the one typed.
+        Assert.DoesNotContain("right", b.Html + Encoding.UTF8.GetString(Convert.FromBase64String(b.Fields()["__VIEWSTATE"])));
+        var row = Regex.Match(b.Html, "onclk\\(&#39;gv&#39;,&#39;" + boss + "&#39;,&#39;(.*?)&#39;\\)");
+        var pick = new Dictionary<string, string> { ["hd_id"] = boss, ["hd_name"] = row.Groups[1].Value, ["hd_pwd"] = "wrong", ["tb_pwd"] = "wrong" };
         b.Post("btnOK", pick);
         Assert.Equal("密码错误,请重输!", b.Alert());
         pick["tb_pwd"] = "right";

@@ -27,9 +27,9 @@ namespace selraria.aspx
 			this.dg.Attributes.Add("style","vnd.ms-excel.numberformat:@");
 			if(!IsPostBack)
 			{
-				lblTit.Text =Request.Params["Tit"];				
-				lb_title.Text =Request.Params["title"];
-                string strname = System.Web.HttpUtility.UrlEncode(lblTit.Text, System.Text.Encoding.GetEncoding("UTF-8"));
+				lblTit.Text =Server.HtmlEncode(Request.Params["Tit"]);				
+				lb_title.Text =Server.HtmlEncode(Request.Params["title"]);
+                string strname = System.Web.HttpUtility.UrlEncode(Request.Params["Tit"], System.Text.Encoding.GetEncoding("UTF-8"));
 				try
 				{
 					if (this.BindData()==0)

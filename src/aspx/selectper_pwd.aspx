@@ -9,7 +9,7 @@
 <Columns>
 <asp:BoundField DataField="per_id" HeaderText="编号" SortExpression="per_id" />
 <asp:BoundField DataField="per_name" HeaderText="姓名" SortExpression="per_name" />
-<asp:BoundField DataField="pwd" />
+<asp:BoundField DataField="id" />
 <asp:BoundField DataField="dept_name" HeaderText="部门" SortExpression="dept_name" />
 </Columns>
 </asp:GridView>
@@ -20,9 +20,9 @@
 <asp:Button ID="btnCancel" runat="server" Text="取消" OnClientClick="window.top.close();return false;" />
 </form>
 <script type="text/javascript">
-function onclk(grid, id, name, pwd) {
+function onclk(grid, id, name) {
     OnRowClick(grid, 'hd_id', id);
-    document.getElementById('hd_name').value = name; document.getElementById('hd_pwd').value = pwd;
+    document.getElementById('hd_name').value = name;
 }
 <%=msg%></script>
 </body>

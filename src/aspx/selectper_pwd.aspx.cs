@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -51,7 +52,7 @@ namespace selraria.aspx
 
 		private void bindgv()
 		{
-			string sql="select p.id,p.per_id,p.per_name,d.dept_name,p.pwd "+ 
+			string sql="select p.id,p.per_id,p.per_name,d.dept_name "+ 
 				" from t_system_person p,t_system_department d"+
 				" where p.dept_id=d.id and d.id=" + deptid;
 			DataView dv=new DataView();
@@ -131,8 +132,7 @@ namespace selraria.aspx
 			{
 				string id=e.Row.Cells[0].Text;
 				string per_id=e.Row.Cells[1].Text;
-				string pwd=e.Row.Cells[2].Text;
-				e.Row.Attributes.Add("onclick","onclk('gv','"+ id +"','"+ per_id +"','"+ pwd +"')");
+				e.Row.Attributes.Add("onclick","onclk('gv','"+ id +"','"+ per_id +"')");
 			}
 		}
 
@@ -151,8 +151,9 @@ namespace selraria.aspx
 		protected void btnOK_Click(object sender, System.EventArgs e)
 		{
 			string userpwd=tb_pwd.Text;
-			string pwd=hd_pwd.Value;
 			string id=hd_id.Value;
+			DataTable dt=con.getdatatable("select pwd from t_system_person where per_id=@id","a",new SqlParameter("@id",id));
+			string pwd=dt.Rows.Count>0?dt.Rows[0]["pwd"].ToString():null;
 			string name=hd_name.Value;
 
 			if(pwd!=userpwd)

@@ -110,9 +110,9 @@ namespace selraria.html
                         url = ds_p1.Tables[0].Rows[j]["url"].ToString();
                         menu_name1 = ds_p1.Tables[0].Rows[j]["MENU_NAME"].ToString();
                         menu_id1 = ds_p1.Tables[0].Rows[j]["id"].ToString();
-                        url = url + "?menuId=" + menu_id1;
                         if (url != "" && url != null)
                         {
+                            url = url + "?menuId=" + menu_id1;
                             html = html + "<a href='#' class='easyui-linkbutton' plain='true' onclick=\"addTab('" + menu_name1 + "','" + url + "')\" style='width:144px; padding-left:20px' >" + menu_name1 + "</a>";
                         }
                     }

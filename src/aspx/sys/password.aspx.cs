@@ -52,6 +52,11 @@ namespace selraria.aspx.sys
                 msg = "alert('该用户不存在,请重输!')";
                 return;
             }
+            if (tb_email.Text != tb_perid.Text + "@mail.example")
+            {
+                msg = "alert('邮箱不是该用户的邮箱,请重输!')";
+                return;
+            }
             try
             {
                
@@ -59,6 +64,7 @@ namespace selraria.aspx.sys
                 s.DeliveryMethod = SmtpDeliveryMethod.Network;
                
                 s.Host = smtp_server;
+                s.Port = Convert.ToInt32(smtp_port);
                 s.Credentials = new System.Net.NetworkCredential(smtp_username, smtp_password);
                 mail_subject = "找回密码";
                 mail_body = tb_perid.Text + " 登录密码：" + a_pwd;
