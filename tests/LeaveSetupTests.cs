@@ -50,6 +50,8 @@ public class LeaveSetupTests
         b.Get("aspx/jq/" + WebUtility.HtmlDecode(Regex.Match(list, "href=\"([^\"]*)\">请假审批流程<").Groups[1].Value));
         Assert.Equal(6, b.Fields().Keys.Count(k => k.EndsWith("tb_condition")));
         string grid = "aspx/jq/" + WebUtility.HtmlDecode(Regex.Match(list, "href=\"(flow_grid\\.aspx\\?flowid=" + flow + "&amp;flowname=[^\"]*)\">" + fname + "<").Groups[1].Value);
+        // The flow's name shows as text on its steps' page.
+        Assert.Contains(">" + fname + "&lt;b&gt;<", b.Get(grid + "%3Cb%3E"));
         b.Get(grid);
         b.Post("Pager1$btn_add");
         Assert.Contains("OpenModal('../ShowModal.aspx?url=jq/flow_edit.aspx?flowid=" + flow + "&id=", b.Html);

@@ -114,7 +114,7 @@ namespace selraria.aspx.jq
 				flowname=Request.Params["flowname"];
 				if (flowname!="")
 				{
-					this.lb.Text=flowname;
+					this.lb.Text=Server.HtmlEncode(flowname);
 					this.hdid.Value=flowid;
 					this.hdname.Value=flowname;
 				}
