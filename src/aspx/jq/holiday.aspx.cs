@@ -125,6 +125,7 @@ namespace selraria.aspx.jq
                     tempcon.Close(); 
                 }
             }
+            mydr.Close(); con.sqlcon.Close();
 
             msg = "共计 " + Convert.ToString(success_num) + " 条记录," + Convert.ToString(fail_num) + " 条失败!";
             sb.Append("{\"type\":\"success\",\"msg\":\"" + msg + "\"}");

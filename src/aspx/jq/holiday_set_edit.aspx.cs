@@ -98,16 +98,22 @@ namespace selraria.aspx.jq
 		{
 			sql="select id,hd_name,limit_days,limit_num,flow_id,sort_id from t_holiday_set where id="+int.Parse(id);
 			SqlDataReader dr=con.getdatareader(sql);
-			if (dr.Read())
+			try
 			{
-				tb_holiday_name.Text=dr["hd_name"].ToString();
-				tb_limit_days.Text=dr["limit_days"].ToString();
-				tb_limit_num.Text=dr["limit_num"].ToString();
-				ddl_flow.SelectedValue=dr["flow_id"].ToString();
-				tb_sortid.Text=dr["sort_id"].ToString();
+				if (dr.Read())
+				{
+					tb_holiday_name.Text=dr["hd_name"].ToString();
+					tb_limit_days.Text=dr["limit_days"].ToString();
+					tb_limit_num.Text=dr["limit_num"].ToString();
+					ddl_flow.SelectedValue=dr["flow_id"].ToString();
+					tb_sortid.Text=dr["sort_id"].ToString();
+				}
 			}
-			dr.Close();
-			con.sqlcon.Close();
+			finally
+			{
+				dr.Close();
+				con.sqlcon.Close();
+			}
 
 		}
 

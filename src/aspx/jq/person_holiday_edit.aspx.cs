@@ -156,27 +156,32 @@ namespace selraria.aspx.jq
             if (!isint(id)) { return; }
             string strsql = "select id,per_id,(select per_name from t_system_person where per_id=t_person_holiday.per_id) per_name,nian,hd_id,hd_days,hd_times,s_date,e_date,memo from t_person_holiday  where id=" + id;
             SqlDataReader sdr = con.getdatareader(strsql);
-            if (sdr.Read())
+            try
             {
-                tb_per_name.Text = sdr["per_name"].ToString();
-                hd1.Value = sdr["per_id"].ToString();
-                tb_year.Value = sdr["nian"].ToString();
-                // Setting SelectedValue needs the list to be bound already. Page_Load calls
-                // bind_hd_type before show for this reason.
-                ddl_hd_type.SelectedValue = sdr["hd_id"].ToString();
-                tb_limit_day.Text = sdr["hd_days"].ToString();
-                tb_limit_num.Text = sdr["hd_times"].ToString();
-                // An empty ToString() means the column is DBNull. Casting DBNull to DateTime would
-                // throw, so a null date shows as an empty box.
-                tb_s_date.Value = sdr["s_date"].ToString() == null || sdr["s_date"].ToString()=="" ? "" : ((DateTime)(sdr["s_date"])).ToString("yyyy-MM-dd");
-                tb_e_date.Value = sdr["e_date"].ToString() == null || sdr["e_date"].ToString()=="" ? "" : ((DateTime)(sdr["e_date"])).ToString("yyyy-MM-dd");
-                tb_memo.Text = sdr["memo"].ToString();
+                if (sdr.Read())
+                {
+                    tb_per_name.Text = sdr["per_name"].ToString();
+                    hd1.Value = sdr["per_id"].ToString();
+                    tb_year.Value = sdr["nian"].ToString();
+                    // Setting SelectedValue needs the list to be bound already. Page_Load calls
+                    // bind_hd_type before show for this reason.
+                    ddl_hd_type.SelectedValue = sdr["hd_id"].ToString();
+                    tb_limit_day.Text = sdr["hd_days"].ToString();
+                    tb_limit_num.Text = sdr["hd_times"].ToString();
+                    // An empty ToString() means the column is DBNull. Casting DBNull to DateTime would
+                    // throw, so a null date shows as an empty box.
+                    tb_s_date.Value = sdr["s_date"].ToString() == null || sdr["s_date"].ToString()=="" ? "" : ((DateTime)(sdr["s_date"])).ToString("yyyy-MM-dd");
+                    tb_e_date.Value = sdr["e_date"].ToString() == null || sdr["e_date"].ToString()=="" ? "" : ((DateTime)(sdr["e_date"])).ToString("yyyy-MM-dd");
+                    tb_memo.Text = sdr["memo"].ToString();
+                }
             }
-
-            sdr.Close();
-            // The reader is closed first and then the shared connection. If Read or a cast throws,
-            // neither close is reached.
-            con.sqlcon.Close();
+            finally
+            {
+                // The reader is closed first and then the shared connection, even if Read, a cast
+                // or setting the selected value throws.
+                sdr.Close();
+                con.sqlcon.Close();
+            }
         }
 
         /// <summary>
