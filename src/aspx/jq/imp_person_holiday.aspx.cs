@@ -36,7 +36,7 @@ namespace selraria.aspx.jq
             {
                 string fileName = fileup.PostedFile.FileName;
                 fileName = System.IO.Path.GetFileName(fileName);
-                string fExt = System.IO.Path.GetExtension(fileName);
+                string fExt = System.IO.Path.GetExtension(fileName).ToLower();
                 if (fExt != ".xls" && fExt != ".xlsx")
                 {
                     //流出错误信息--必须导入2003或2007的Excel文件!
@@ -68,6 +68,7 @@ namespace selraria.aspx.jq
                 }
                 DataTable dt_excelSheetName = new DataTable();
                 dt_excelSheetName.Columns.Add("TABLE_NAME");
+                while (conn.Name.ToLower() != "sheet1" && conn.NextResult()) { }
                 dt_excelSheetName.Rows.Add(conn.Name + "$");
                 
                 
