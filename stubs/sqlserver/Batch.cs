@@ -20,6 +20,7 @@ class Batch
     readonly Dictionary<string, Var> V;
     readonly Resp R;
     public int Ret;
+    object Ident; // SCOPE_IDENTITY(): the identity of this batch's last insert
     readonly Dictionary<string, string> Hints = new(StringComparer.OrdinalIgnoreCase);
 
     public Batch(Engine e, string src, Dictionary<string, Var> v, Resp r) { E = e; Src = src; T = Lex(src); V = v; R = r; }
@@ -217,6 +218,7 @@ class Batch
                 break;
             case "insert" or "update" or "delete":
                 int n = E.Query(w == "insert" ? Ins(a, b) : w == "update" ? Upd(a, b) : Del(a, b), Bind).n;
+                if (w == "insert" && n > 0) Ident = Scalar("select last_insert_rowid()");
                 R.Done(0x11, w == "insert" ? 0xC3 : w == "update" ? 0xC5 : 0xC4, n);
                 break;
             case "declare": Declare(a + 1, b); break;
@@ -402,6 +404,7 @@ class Batch
                 return type.ToLowerInvariant().Contains("date") ? $"({call} collate DT)" : call;
             case "isnull": return $"ifnull({X(a, b)})";
             case "substring": return $"substr({X(a, b)})";
+            case "scope_identity" when a == b: return Ident == null ? "null" : Convert.ToString(Ident);
         }
         if (!Fns.Contains(f))
             throw f is "left" or "right" or "year" or "month" or "day" or "datediff" or "dateadd" or "datepart" or "datename" or "isnumeric"

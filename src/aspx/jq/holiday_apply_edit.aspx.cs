@@ -294,8 +294,7 @@ namespace selraria.aspx.jq
                       "'),convert(datetime,'" + sqlstr(s_date) + "'),convert(datetime,'" + sqlstr(e_date) + "')," + apply_num + "," + approve_num + ",'" + sqlstr(reason) + "','" + sqlstr(creater) + "',convert(datetime,'" + sqlstr(create_date) + "')," + deptid + ",'" + approve_state + "','" + sqlstr(approve_man) + "','"+sqlstr(perid)+"') ";
                 try
                 {
-                    con.executesql(sql);
-                    SqlDataReader max = con.getdatareader("select max(id) id from t_holiday_apply ");
+                    SqlDataReader max = con.getdatareader(sql + " select scope_identity() id");
                     if (max.Read())
                     {
                         id = max["id"].ToString();

@@ -431,8 +431,7 @@ namespace selraria.aspx.jq
                         convert(datetime,'" + sql_str(sdate) + @"'),convert(datetime,'" + sql_str(edate) + "')," + apply_days + "," + approve_days + ",'" + sql_str(reason) + "','" + sql_str(creater) + "',convert(datetime,'" + sql_str(create_date) + "')," + dept + ",'" + sql_str(approve_state) + "','" + sql_str(next_approve_man) + "','" + sql_str(per) + "') ";
                 try
                 {
-                    con.executesql(sql);
-                    SqlDataReader dr = con.getdatareader("select max(id) id from t_holiday_apply ");
+                    SqlDataReader dr = con.getdatareader(sql + " select scope_identity() id");
                     if (dr.Read())
                     {
                         id = dr["id"].ToString();

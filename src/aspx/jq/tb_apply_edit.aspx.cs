@@ -448,9 +448,7 @@ namespace selraria.aspx.jq
                       + "')," + sqlnum(old_class) + "," + sqlnum(new_class)
                       + ",'" + reason
                       + "','" + creater + "',convert(datetime,'" + create_date + "')," + deptid + ",'" + approve_state + "','" + next_flow + "','" + hd_perid + "') ";
-                    con.executesql(sql);
-
-                    SqlDataReader dr = con.getdatareader("select max(id) id from t_holiday_apply ");
+                    SqlDataReader dr = con.getdatareader(sql + " select scope_identity() id");
                     if (dr.Read())
                     {
                         id = dr["id"].ToString();
