@@ -50,6 +50,27 @@ public class ApplicationTests
         return Last(per);
     }
 
+    const string Taken = "起止日期有误，该时间段内已请其它假!";
+
+    /// <summary>On a new form: a period enclosing an existing application's is refused; one saved beside it
+    /// and then moved onto it is refused too, while a change within its own period is kept.</summary>
+    static void Overlaps(Browser b, Dictionary<string, string> f, string from, string to, string beside, string onto)
+    {
+        string Save(string s, string e) { f["txt_stime"] = s; f["txt_etime"] = e; b.Post("btn_save", f); return b.Alert(); }
+        Assert.Equal(Taken, Save(from, to));
+        Assert.Equal("保存成功!", Save(beside, beside));
+        Assert.Equal(Taken, Save(onto, onto));
+        Assert.Equal("修改成功!", Save(beside, beside));
+    }
+
+    /// <summary>A file the server would run (.aspx) is not taken as an attachment.</summary>
+    static void NoScript(Browser b)
+    {
+        b.Post("btn_upload", null, new() { ["fileup"] = Temp("x.aspx") });
+        Assert.Equal("不允许上传该类型的文件!", b.Alert());
+        Assert.DoesNotContain(">x.aspx<", b.Html);
+    }
+
     /// <summary>The approver opens the application and passes it on; an empty next approver ends it.</summary>
     static Browser Approve(string user, string url, Dictionary<string, string> f = null)
     {
@@ -101,6 +122,10 @@ public class ApplicationTests
         Assert.Equal("3", Col("hd_id", id));
         Approve(m, "aspx/jq/jb_apply_edit.aspx?id=" + id);
         Assert.Equal("3", Col("approve_state", id));
+        b = Open(e, "aspx/jq/jb_apply_edit.aspx?menuId=22");
+        NoScript(b);
+        Overlaps(b, new() { ["tb_apply_days"] = "1" }, "2031-05-01 09:00:00", "2031-05-03 18:00:00", "2031-05-05 09:00:00", "2031-05-02 12:00:00");
+        Assert.DoesNotMatch("btn_save|btn_submit", Open(m, "aspx/jq/jb_apply_edit.aspx?id=" + Last(e)).Html);
     }
 
     [Fact]
@@ -118,6 +143,10 @@ public class ApplicationTests
         Assert.Equal(rest + ",1", moved("2031-06-02"));
         Assert.Equal(rest + ",1", moved("2031-06-03"));
         Assert.Equal(normal + ",0", moved("2031-06-04"));
+        b = Open(e, "aspx/jq/tb_apply_edit.aspx?menuId=23");
+        NoScript(b);
+        Overlaps(b, new() { ["ddl_old_class"] = normal, ["ddl_new_class"] = rest }, "2031-06-01", "2031-06-04", "2031-06-06", "2031-06-03");
+        Assert.DoesNotMatch("btn_save|btn_submit", Open(m, "aspx/jq/tb_apply_edit.aspx?id=" + Last(e)).Html);
     }
 
     static void Delete(Browser b, string file)
@@ -138,8 +167,9 @@ public class ApplicationTests
     [Fact]
     public void AttachmentsOnANewAndASavedApplication()
     {
-        var (e, _) = People("file");
+        var (e, m) = People("file");
         var b = Open(e, Leave + "?menuId=21");
+        NoScript(b);
         b.Post("btn_upload", null, new() { ["fileup"] = Temp("a.txt") });
         Assert.Equal("上传成功!", b.Alert());
         Delete(b, "a.txt");
@@ -154,6 +184,7 @@ public class ApplicationTests
         Download(b, "c.txt");
         b.Get(page);
         Delete(b, "c.txt");
+        Assert.DoesNotMatch("btn_save|btn_submit", Open(m, page).Html);
         Assert.Equal("1", Site.Scalar("select count(*) from t_file where apply_id=@i", ("@i", id)).ToString());
         Assert.ThrowsAny<Exception>(() => b.Get("aspx/xmfjxz.aspx?file=../web.config"));
         Assert.Equal(404, (int)b.Response.StatusCode);
@@ -183,5 +214,7 @@ public class ApplicationTests
         b.Post("btn_save", new() { ["ddl_hd"] = "2", ["txt_stime"] = "", ["tb_apply_days"] = "1" });
         Assert.Equal("信息不完整!", b.Alert());
         Assert.Equal(id, Last(e));
+        b.Get(Leave + "?menuId=21");
+        Overlaps(b, f, "2032-02-28 09:00:00", "2032-03-02 18:00:00", "2032-05-06 09:00:00", "2032-03-01 12:00:00");
     }
 }

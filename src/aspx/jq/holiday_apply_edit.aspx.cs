@@ -147,7 +147,7 @@ namespace selraria.aspx.jq
                 switch (ddl_approve_state.SelectedValue)
                 {
                     case "1":
-                        btn_save.Visible = true; btn_submit.Visible = true; btn_back.Visible = false; tr_note.Visible = false;
+                        btn_save.Visible = per.Userid == hd_perid.Value || per.Userid == hd_creater.Value; btn_submit.Visible = btn_save.Visible; btn_back.Visible = false; tr_note.Visible = false;
                         break;
                     case "2"://审批中
                         if ((flow_type == "1" && hd_next_approve_id.Value == per.Userid && rolelist.Contains("manager"))
@@ -250,8 +250,8 @@ namespace selraria.aspx.jq
             string create_date = tb_create_date.Text;
             string deptid = get_deptid(perid);
             //判断时间冲突
-            sql = "select * from t_holiday_apply where ((convert(datetime,'" + sqlstr(s_date) + "') between s_date and (case hd_cancel when 0 then e_date else cancel_date end))" +
-                  "  or (convert(datetime,'" + sqlstr(e_date) + "') between s_date and (case hd_cancel when 0 then e_date else cancel_date end))) and per_id='" + sqlstr(perid) + "'";
+            sql = "select * from t_holiday_apply where s_date<=convert(datetime,'" + sqlstr(e_date) + "') and (case hd_cancel when 0 then e_date else cancel_date end)>=convert(datetime,'" + sqlstr(s_date) + "')" +
+                  (isnew ? "" : " and id<>" + id) + " and per_id='" + sqlstr(perid) + "'";
             DataTable temp = con.getdatatable(sql, "temp");
             if (isnew)
             {
@@ -262,7 +262,7 @@ namespace selraria.aspx.jq
             }
             else
             {
-                if (temp.Rows.Count > 1)
+                if (temp.Rows.Count > 0)
                 {
                     ShowMessage("起止日期有误，该时间段内已请其它假!"); return;
                 }
@@ -513,7 +513,11 @@ namespace selraria.aspx.jq
                 string ptime = DateTime.Now.ToString("yyyyMMddhhmmss");   //获取当前时间
                 string newname = name + ptime + extension;  //合并成新的文件名及扩展名
                 string allPath = Server.MapPath("../../upfile/") + newname; //存放于哪个物理路径，以绝对路径保存
-                if (File.Exists(allPath))
+                if (",.aspx,.ashx,.asmx,.axd,.svc,.rem,.soap,.xoml,.xamlx,.cshtml,.vbhtml,.asax,.ascx,.master,.config,.cs,.vb,.asp,.asa,.cer,".Contains("," + extension.Trim().ToLower() + ","))
+                {
+                    ShowMessage("不允许上传该类型的文件!");
+                }
+                else if (File.Exists(allPath))
                 {
                     ShowMessage("此文件已存在!");
                 }

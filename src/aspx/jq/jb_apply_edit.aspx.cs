@@ -244,8 +244,8 @@ namespace selraria.aspx.jq
                 switch (ddl_approve_state.SelectedValue)
                 {
                     case "1":
-                        btn_save.Visible = true;
-                        btn_submit.Visible = true;
+                        btn_save.Visible = per.Userid == hd_perid.Value || per.Userid == hd_creater.Value;
+                        btn_submit.Visible = btn_save.Visible;
                         btn_back.Visible = false;
                         tr_note.Visible = false;
                         break;
@@ -405,8 +405,8 @@ namespace selraria.aspx.jq
             string create_date = tb_create_date.Text;
             string dept = get_deptid(per);
 
-            sql = @"select * from t_holiday_apply where ((convert(datetime,'" + sql_str(sdate) + @"') between s_date and (case hd_cancel when 0 then e_date else cancel_date end)) 
-                or (convert(datetime,'" + sql_str(edate) + @"') between s_date and (case hd_cancel when 0 then e_date else cancel_date end))) and per_id='" + sql_str(per) + "'";
+            sql = @"select * from t_holiday_apply where s_date<=convert(datetime,'" + sql_str(edate) + @"') 
+                and (case hd_cancel when 0 then e_date else cancel_date end)>=convert(datetime,'" + sql_str(sdate) + @"')" + (isnew ? "" : " and id<>" + id) + " and per_id='" + sql_str(per) + "'";
             DataTable dt = con.getdatatable(sql, "temp");
             if (isnew)
             {
@@ -418,7 +418,7 @@ namespace selraria.aspx.jq
             }
             else
             {
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     ShowMessage("起止日期有误，该时间段内已请其它假!");
                     return;
@@ -693,7 +693,11 @@ namespace selraria.aspx.jq
                 string phyfilename = name + newtime + ext;
                 string savepath = Server.MapPath("../../upfile/") + phyfilename;
 
-                if (System.IO.File.Exists(savepath))
+                if (",.aspx,.ashx,.asmx,.axd,.svc,.rem,.soap,.xoml,.xamlx,.cshtml,.vbhtml,.asax,.ascx,.master,.config,.cs,.vb,.asp,.asa,.cer,".Contains("," + ext.Trim().ToLower() + ","))
+                {
+                    ShowMessage("不允许上传该类型的文件!");
+                }
+                else if (System.IO.File.Exists(savepath))
                 {
                     ShowMessage("此文件已存在!");
                 }

@@ -280,8 +280,8 @@ namespace selraria.aspx.jq
                 {
                     //等待提交
                     case "1":
-                        btn_save.Visible = true;
-                        btn_submit.Visible = true;
+                        btn_save.Visible = per.Userid == hd_perid.Value || per.Userid == hd_creater.Value;
+                        btn_submit.Visible = btn_save.Visible;
                         btn_back.Visible = false;
                         tr_note.Visible = false;
                         break;
@@ -418,9 +418,9 @@ namespace selraria.aspx.jq
 
 
             //判断时间段是否符合已请假记录内的时间
-            sql = @"select * from t_holiday_apply where ((convert(datetime,'" + stime
-                + "') between s_date and (case hd_cancel when 0 then e_date else cancel_date end))  or (convert(datetime,'" + etime
-                + "') between s_date and (case hd_cancel when 0 then e_date else cancel_date end))) and per_id='" + hd_perid + "'";
+            sql = @"select * from t_holiday_apply where s_date<=convert(datetime,'" + etime
+                + "') and (case hd_cancel when 0 then e_date else cancel_date end)>=convert(datetime,'" + stime
+                + "')" + (isnew ? "" : " and id<>" + id) + " and per_id='" + hd_perid + "'";
             DataTable dtd = con.getdatatable(sql, "temp");
             if (isnew)
             {
@@ -431,7 +431,7 @@ namespace selraria.aspx.jq
             }
             else
             {
-                if (dtd.Rows.Count > 1)
+                if (dtd.Rows.Count > 0)
                 {
                     ShowMessage("起止日期有误，该时间段内已请其它假!"); return;
                 }
@@ -715,7 +715,11 @@ namespace selraria.aspx.jq
                 string fn_id = DateTime.Now.ToString("yyyyMMddhhmmss");
                 string path = preStr + fn_id + suffix;
                 string _path = Server.MapPath("../../upfile/") + path;
-                if (File.Exists(_path))
+                if (",.aspx,.ashx,.asmx,.axd,.svc,.rem,.soap,.xoml,.xamlx,.cshtml,.vbhtml,.asax,.ascx,.master,.config,.cs,.vb,.asp,.asa,.cer,".Contains("," + suffix.Trim().ToLower() + ","))
+                {
+                    ShowMessage("不允许上传该类型的文件!");
+                }
+                else if (File.Exists(_path))
                 {
                     ShowMessage("此文件已存在!");
                 }
