@@ -405,7 +405,8 @@ namespace selraria.aspx.jq
                     { ShowMessage("请选择上一级审批人!"); return; }
                 }
             }
-            //扣减假期
+            //扣减假期，与审批在同一事务中执行
+            string deduct = "";
             if (approve_state == "3" || next_state == "3")
             {
                 double left_days = 0; double hd_days = 0; int hd_times = 0; int left_times = 0;
@@ -424,11 +425,8 @@ namespace selraria.aspx.jq
                     {
                         ShowMessage("超过允许次数!"); return;
                     }
-                    sql = "update t_person_holiday set use_days=use_days+" + days_num + ",use_times=use_times+" + 1 + " where per_id='" + sqlstr(perid) +
+                    deduct = "update t_person_holiday set use_days=use_days+" + days_num + ",use_times=use_times+" + 1 + " where per_id='" + sqlstr(perid) +
                         "' and hd_id=" + hd + " and nian='" + sqlstr(year) + "'";
-                    try
-                    { con.executesql(sql); }
-                    catch { }
                 }
             }
             string cur_manid = "";
@@ -440,14 +438,14 @@ namespace selraria.aspx.jq
           
             if (ddl_flow.SelectedValue == "0")
             {
-                sql1 = " begin tran update t_holiday_apply set cur_approve_role='" + cur_role + "',approve_state='" +
+                sql1 = " set XACT_ABORT ON begin tran " + deduct + " update t_holiday_apply set cur_approve_role='" + cur_role + "',approve_state='" +
                   next_state + "',cur_id='" + cur_id + "',all_approve_man=isnull(all_approve_man,'')+','+'"+sqlstr(cur_manid)+"',cur_approve_man='" + sqlstr(cur_manid) + "',approve_days=" + days_num +
                                      ", approve_end_date='" + dt + "'  where id=" + id +
                       " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values(" + id + ",'" + sqlstr(cur_manid) + "','" + dt + "','" + sqlstr(approve_opinion) + "',1,'" + next_role_id + "') if(@@ERROR<>0) begin rollback tran return end commit tran ";
             }
             else
             {
-                sql1 = " begin tran update t_holiday_apply set next_approve_man='" + sqlstr(next_manid) +  "',approve_state='" +
+                sql1 = " set XACT_ABORT ON begin tran " + deduct + " update t_holiday_apply set next_approve_man='" + sqlstr(next_manid) +  "',approve_state='" +
                   approve_state + "',cur_approve_man='" + sqlstr(cur_manid) + "',all_approve_man=isnull(all_approve_man,'')+','+'" + sqlstr(cur_manid) + "',approve_days="+days_num+ 
                                      ", approve_end_date='" + dt + "'  where id=" + id +
             " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values(" + id + ",'" + sqlstr(cur_manid) + "','" + dt + "','" + sqlstr(approve_opinion) + "',1,'" + next_role_id + "') if(@@ERROR<>0) begin rollback tran return end commit tran ";

@@ -590,7 +590,7 @@ namespace selraria.aspx.jq
                     sql = @"update t_kq_arrange_class set class_id=" + sqlnum(new_class) + ",if_move=1 where per_id='" + hd_perid + "' and ac_date between '" + stime + "' and '" + etime + "'";
                     con.executesql(sql);
                 }
-                catch { }
+                catch { ShowMessage("提交失败!"); return; }
 
             }
 
