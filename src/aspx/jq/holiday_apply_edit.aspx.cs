@@ -147,7 +147,7 @@ namespace selraria.aspx.jq
                 switch (ddl_approve_state.SelectedValue)
                 {
                     case "1":
-                        btn_save.Visible = true; btn_submit.Visible = true; btn_back.Visible = false; tr_note.Visible = false;
+                        btn_save.Visible = per.Userid == hd_perid.Value || per.Userid == hd_creater.Value; btn_submit.Visible = btn_save.Visible; btn_back.Visible = false; tr_note.Visible = false;
                         break;
                     case "2"://审批中
                         if ((flow_type == "1" && hd_next_approve_id.Value == per.Userid && rolelist.Contains("manager"))
@@ -250,8 +250,8 @@ namespace selraria.aspx.jq
             string create_date = tb_create_date.Text;
             string deptid = get_deptid(perid);
             //判断时间冲突
-            sql = "select * from t_holiday_apply where ((convert(datetime,'" + sqlstr(s_date) + "') between s_date and (case hd_cancel when 0 then e_date else cancel_date end))" +
-                  "  or (convert(datetime,'" + sqlstr(e_date) + "') between s_date and (case hd_cancel when 0 then e_date else cancel_date end))) and per_id='" + sqlstr(perid) + "'";
+            sql = "select * from t_holiday_apply where s_date<=convert(datetime,'" + sqlstr(e_date) + "') and (case hd_cancel when 0 then e_date else cancel_date end)>=convert(datetime,'" + sqlstr(s_date) + "')" +
+                  (isnew ? "" : " and id<>" + id) + " and per_id='" + sqlstr(perid) + "'";
             DataTable temp = con.getdatatable(sql, "temp");
             if (isnew)
             {
@@ -262,7 +262,7 @@ namespace selraria.aspx.jq
             }
             else
             {
-                if (temp.Rows.Count > 1)
+                if (temp.Rows.Count > 0)
                 {
                     ShowMessage("起止日期有误，该时间段内已请其它假!"); return;
                 }
@@ -294,8 +294,7 @@ namespace selraria.aspx.jq
                       "'),convert(datetime,'" + sqlstr(s_date) + "'),convert(datetime,'" + sqlstr(e_date) + "')," + apply_num + "," + approve_num + ",'" + sqlstr(reason) + "','" + sqlstr(creater) + "',convert(datetime,'" + sqlstr(create_date) + "')," + deptid + ",'" + approve_state + "','" + sqlstr(approve_man) + "','"+sqlstr(perid)+"') ";
                 try
                 {
-                    con.executesql(sql);
-                    SqlDataReader max = con.getdatareader("select max(id) id from t_holiday_apply ");
+                    SqlDataReader max = con.getdatareader(sql + " select scope_identity() id");
                     if (max.Read())
                     {
                         id = max["id"].ToString();
@@ -406,7 +405,8 @@ namespace selraria.aspx.jq
                     { ShowMessage("请选择上一级审批人!"); return; }
                 }
             }
-            //扣减假期
+            //扣减假期，与审批在同一事务中执行
+            string deduct = "";
             if (approve_state == "3" || next_state == "3")
             {
                 double left_days = 0; double hd_days = 0; int hd_times = 0; int left_times = 0;
@@ -425,11 +425,8 @@ namespace selraria.aspx.jq
                     {
                         ShowMessage("超过允许次数!"); return;
                     }
-                    sql = "update t_person_holiday set use_days=use_days+" + days_num + ",use_times=use_times+" + 1 + " where per_id='" + sqlstr(perid) +
+                    deduct = "update t_person_holiday set use_days=use_days+" + days_num + ",use_times=use_times+" + 1 + " where per_id='" + sqlstr(perid) +
                         "' and hd_id=" + hd + " and nian='" + sqlstr(year) + "'";
-                    try
-                    { con.executesql(sql); }
-                    catch { }
                 }
             }
             string cur_manid = "";
@@ -441,14 +438,14 @@ namespace selraria.aspx.jq
           
             if (ddl_flow.SelectedValue == "0")
             {
-                sql1 = " begin tran update t_holiday_apply set cur_approve_role='" + cur_role + "',approve_state='" +
+                sql1 = " set XACT_ABORT ON begin tran " + deduct + " update t_holiday_apply set cur_approve_role='" + cur_role + "',approve_state='" +
                   next_state + "',cur_id='" + cur_id + "',all_approve_man=isnull(all_approve_man,'')+','+'"+sqlstr(cur_manid)+"',cur_approve_man='" + sqlstr(cur_manid) + "',approve_days=" + days_num +
                                      ", approve_end_date='" + dt + "'  where id=" + id +
                       " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values(" + id + ",'" + sqlstr(cur_manid) + "','" + dt + "','" + sqlstr(approve_opinion) + "',1,'" + next_role_id + "') if(@@ERROR<>0) begin rollback tran return end commit tran ";
             }
             else
             {
-                sql1 = " begin tran update t_holiday_apply set next_approve_man='" + sqlstr(next_manid) +  "',approve_state='" +
+                sql1 = " set XACT_ABORT ON begin tran " + deduct + " update t_holiday_apply set next_approve_man='" + sqlstr(next_manid) +  "',approve_state='" +
                   approve_state + "',cur_approve_man='" + sqlstr(cur_manid) + "',all_approve_man=isnull(all_approve_man,'')+','+'" + sqlstr(cur_manid) + "',approve_days="+days_num+ 
                                      ", approve_end_date='" + dt + "'  where id=" + id +
             " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values(" + id + ",'" + sqlstr(cur_manid) + "','" + dt + "','" + sqlstr(approve_opinion) + "',1,'" + next_role_id + "') if(@@ERROR<>0) begin rollback tran return end commit tran ";
@@ -514,7 +511,11 @@ namespace selraria.aspx.jq
                 string ptime = DateTime.Now.ToString("yyyyMMddhhmmss");   //获取当前时间
                 string newname = name + ptime + extension;  //合并成新的文件名及扩展名
                 string allPath = Server.MapPath("../../upfile/") + newname; //存放于哪个物理路径，以绝对路径保存
-                if (File.Exists(allPath))
+                if (",.aspx,.ashx,.asmx,.axd,.svc,.rem,.soap,.xoml,.xamlx,.cshtml,.vbhtml,.asax,.ascx,.master,.config,.cs,.vb,.asp,.asa,.cer,".Contains("," + extension.Trim().ToLower() + ","))
+                {
+                    ShowMessage("不允许上传该类型的文件!");
+                }
+                else if (File.Exists(allPath))
                 {
                     ShowMessage("此文件已存在!");
                 }
