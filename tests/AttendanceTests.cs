@@ -115,7 +115,9 @@ public class AttendanceTests
         Assert.EndsWith("ExpExcel.aspx", b.Url.AbsolutePath);
         Assert.Contains("乙考勤", b.Html);
         Assert.DoesNotContain("甲考勤", b.Html);
-        b.Get("aspx/kq/person.aspx?deptid=" + top + "&deptname=考勤部T&flag=1");
+        // The department name from the link is shown as text.
+        b.Get("aspx/kq/person.aspx?deptid=" + top + "&deptname=<b>考勤部T</b>&flag=1");
+        Assert.Contains(">&lt;b&gt;考勤部T&lt;/b&gt;</span>", b.Html);
         Assert.Contains("甲考勤", b.Html);
         Assert.DoesNotContain("乙考勤", b.Html);
     }

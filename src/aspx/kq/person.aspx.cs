@@ -170,7 +170,7 @@ namespace selraria.aspx.kq
                 }
 
 
-                lblShowMsg.Text = deptname;
+                lblShowMsg.Text = Server.HtmlEncode(deptname);
                 // tj and the search value come from the query string; the dropdown is set only
                 // when a value was given.
                 this.tj = Request.Params["tj"];
@@ -273,8 +273,8 @@ namespace selraria.aspx.kq
             }
             catch
             {
-                // A failing query shows "no data" and leaves the grid as it was.
-                ShowMessage("没有相关数据!");
+                // A failing query shows a failure and leaves the grid as it was.
+                ShowMessage("查询失败!");
                 return;
             }
             string strsort = ((string)ViewState["SortOrder"]) + " " + ((string)ViewState["OrderDire"]);
