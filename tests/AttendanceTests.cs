@@ -65,6 +65,12 @@ public class AttendanceTests
         b.Post("btnSave", new() { ["tb_feast_name"] = "国庆", ["txtsdate"] = "2026-10-01", ["txtedate"] = "2026-10-03" });
         Assert.Equal("保存成功!", b.Alert());
         Assert.Equal("3", Site.Id("select count(*) from t_kq_feast where feast_name='国庆'"));
+        // An empty start and an end before the start are refused, saving nothing.
+        b.Post("btnSave", new() { ["tb_feast_name"] = "错日T", ["txtsdate"] = "", ["txtedate"] = "2026-10-03" });
+        Assert.Equal("请输入正确的起止日期!", b.Alert());
+        b.Post("btnSave", new() { ["tb_feast_name"] = "错日T", ["txtsdate"] = "2026-10-03", ["txtedate"] = "2026-10-01" });
+        Assert.Equal("请输入正确的起止日期!", b.Alert());
+        Assert.Equal("0", Site.Id("select count(*) from t_kq_feast where feast_name='错日T'"));
         b.Post("btn_continue");
         Assert.Equal("", b.Fields()["tb_feast_name"]);
         Assert.Equal("", b.Fields()["txtsdate"]);

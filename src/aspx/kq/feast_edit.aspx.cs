@@ -88,13 +88,15 @@ namespace selraria.aspx.kq
             string Edate = txtedate.Value;
             string memo = tb_memo.Text;
 
-            // Convert.ToDateTime throws on empty or bad input here, before the try block, so that
-            // error is not caught below.
-            DateTime emp_begin_time = Convert.ToDateTime(Sdate);
-            DateTime emp_end_time = Convert.ToDateTime(Edate);
+            // An empty or unreadable date, or an end before the start, saves nothing.
+            DateTime emp_begin_time, emp_end_time;
+            if (!DateTime.TryParse(Sdate, out emp_begin_time) || !DateTime.TryParse(Edate, out emp_end_time) || emp_end_time < emp_begin_time)
+            {
+                ShowMessage("请输入正确的起止日期!");
+                return;
+            }
             System.TimeSpan ts = emp_end_time - emp_begin_time;
-            // Days counts whole days, so 1st to 3rd gives 2 and the loop writes 3 rows; an end
-            // before the start gives a negative count and no rows.
+            // Days counts whole days, so 1st to 3rd gives 2 and the loop writes 3 rows.
             int TotalDay = ts.Days;
             // XACT_ABORT ON makes any failing insert abort and roll back the whole batch, so a
             // range is saved fully or not at all.
