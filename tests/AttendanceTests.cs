@@ -142,5 +142,7 @@ public class AttendanceTests
         b.Get("aspx/kq/rule.aspx?menuId=33");
         b.Post("btnDelete");
         Assert.Equal("请选择一个类型!", b.Alert());
+        b.Post("btn_save", new() { ["tb_info_type"] = "改名规则T" });
+        Assert.Equal("请选择一个类型!", b.Alert());
     }
 }

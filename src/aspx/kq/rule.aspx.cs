@@ -97,7 +97,7 @@ namespace selraria.aspx.kq
 				cNode.NodeData=sKey;
                 tvBase.Nodes.Add(cNode);
 				cNode.Expanded=true;
-				cNode.NavigateUrl="rule_define.aspx?type="+sKey;
+				cNode.NavigateUrl="rule_define.aspx?type="+HttpUtility.UrlEncode(sKey);
 			}
 		
 		}
@@ -134,7 +134,7 @@ namespace selraria.aspx.kq
 			}
 			else
 			{
-                sql = " insert into t_kq_rule_define(rule_name) values('" + tb_info_type.Text.Replace("'","''") + "')";
+                sql = " insert into t_kq_rule_define(rule_name) values('" + name.Replace("'","''") + "')";
 				try
 				{
 					con.executesql(sql);
@@ -143,6 +143,7 @@ namespace selraria.aspx.kq
 				catch
 				{
 					ShowMessage("保存失败!");
+					return;
 				}
 				
 				//显示新类型
@@ -150,7 +151,7 @@ namespace selraria.aspx.kq
 				TreeNode node=new TreeNode();
 				node.Text=name;
 				node.NodeData=name;
-				node.NavigateUrl="rule_define.aspx?type="+name;
+				node.NavigateUrl="rule_define.aspx?type="+HttpUtility.UrlEncode(name);
 				tvBase.Nodes.Add(node);
 				tvBase.SelectedNodeIndex=node.GetNodeIndex();
 			}
@@ -204,6 +205,11 @@ namespace selraria.aspx.kq
 		
 		protected void btnModify_Click(object sender, System.EventArgs e)
 		{
+			if (tvBase.SelectedNodeIndex == string.Empty)
+			{
+				ShowMessage("请选择一个类型!");
+				return;
+			}
 			string kind=tvBase.GetNodeFromIndex(tvBase.SelectedNodeIndex).Text;
 
 			string name=tb_info_type.Text.Trim();
