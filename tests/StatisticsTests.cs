@@ -83,7 +83,8 @@ public class StatisticsTests
     public void MonthlyLeaveAndDetail()
     {
         string u = Site.Uid(), p = "lm" + u;
-        Site.AddPerson(p, Site.NewDept("请假部" + u));
+        int dept = Site.NewDept("请假部" + u);
+        Site.AddPerson(p, dept);
         Leave(p, "1", "2029-05-06 09:00:00", "2029-05-07 18:00:00", 2, "年假一" + u);
         Leave(p, "1", "2029-05-20 09:00:00", "2029-05-20 18:00:00", 1, "年假二" + u);
         Leave(p, "2", "2029-05-21 09:00:00", "2029-05-21 13:00:00", 0.5, "事假一" + u);
@@ -96,6 +97,11 @@ public class StatisticsTests
         Assert.Contains($"{p}|{p}|请假部{u}|2029-05|年休假|3.00", rows);
         Assert.Contains($"{p}|{p}|请假部{u}|2029-05|事假|0.50", rows);
         Assert.Contains($"Ondbclk('tj/leave_month_record.aspx','{p}','1')", WebUtility.HtmlDecode(b.Html));
+        // The department picked goes in as a number; other text is refused.
+        b.Post("btnSearch", new() { ["hd_dept_id"] = dept.ToString() });
+        Assert.Contains($"{p}|{p}|请假部{u}|2029-05|事假|0.50", Rows(b.Html));
+        b.Post("btnSearch", new() { ["hd_dept_id"] = "0) or (1=1" });
+        Assert.Equal("没有相关数据!", b.Alert());
 
         b.Get($"aspx/tj/leave_month_record.aspx?perid={p}&hd=1&date1=2029-05");
         Assert.Contains("年假一" + u, b.Html);
@@ -107,7 +113,8 @@ public class StatisticsTests
     public void AnnualLeaveAndDetail()
     {
         string u = Site.Uid(), p = "hy" + u, wed = "婚假" + u;
-        Site.AddPerson(p, Site.NewDept("年度部" + u));
+        int dept = Site.NewDept("年度部" + u);
+        Site.AddPerson(p, dept);
         // a new leave type, whose column t_holiday_tj does not have yet
         Site.Exec("insert into t_holiday_set(hd_name,limit_days,limit_num,flow_id,sort_id,info_code) select @n,0,0,8,9,'r'+cast(isnull(max(cast(substring(info_code,2,3) as int)),0)+1 as varchar(10)) from t_holiday_set", ("@n", wed));
         string hd = Site.Id("select id from t_holiday_set where hd_name=@n", ("@n", wed));
@@ -130,6 +137,10 @@ public class StatisticsTests
         Assert.Equal("0.00", row[Array.IndexOf(head, "事假")]);
         Assert.Equal("3.00", row[Array.IndexOf(head, wed)]);
         Assert.Contains($"Ondbclk('tj/holiday_year_record.aspx','{p}')", WebUtility.HtmlDecode(b.Html));
+        b.Post("btnSearch", new() { ["hd_dept_id"] = dept.ToString() });
+        Assert.Contains(Rows(b.Html), r => r.StartsWith(p + "|"));
+        b.Post("btnSearch", new() { ["hd_dept_id"] = "0) or (1=1" });
+        Assert.Equal("没有相关数据!", b.Alert());
 
         b.Get($"aspx/tj/holiday_year_record.aspx?perid={p}&date1=2029");
         Assert.Equal(3, Regex.Matches(b.Html, "月.假" + u).Count);

@@ -95,6 +95,12 @@ namespace selraria.aspx.tj
                 string deptid = hd_dept_id.Value;
                 if (deptid != "")
                 {
+                    long n;
+                    if (!long.TryParse(deptid, out n))
+                    {
+                        this.ShowMessage("没有相关数据!");
+                        return;
+                    }
                     sid = "";
                     getalldeptid(deptid);
                     if (sid == "")
