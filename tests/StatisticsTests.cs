@@ -162,26 +162,32 @@ public class StatisticsTests
     [Fact]
     public void ScopeAndErrors()
     {
-        string u = Site.Uid(), m = "mm" + u, e = "me" + u, y = "my" + u, x = "mx" + u, ym = "2029-09";
+        // z's id is the start of y's, whom m manages by id
+        string u = Site.Uid(), m = "mm" + u, e = "me" + u, y = "my" + u, x = "mx" + u, z = y.Substring(0, 9), ym = "2029-09";
         int dept = Site.NewDept("经理部" + u), sub = Site.NewDept("经理子部" + u, dept), other = Site.NewDept("别部" + u);
         Site.AddPerson(m, dept, 2, managerDept: dept.ToString(), managerPer: y);
         Site.AddPerson(e, sub);
         Site.AddPerson(y, other);
         Site.AddPerson(x, other);
-        foreach (var p in new[] { m, e, y, x })
+        Site.AddPerson(z, other, name: "串" + u);
+        foreach (var p in new[] { m, e, y, x, z })
         {
             Month(p, ym);
             Leave(p, "2", "2029-09-03 09:00:00", "2029-09-03 18:00:00", 1, "范围" + u);
+            Site.Exec("insert into t_holiday_tj(per_id,ym,r2) values(@p,@y,1)", ("@p", p), ("@y", ym));
         }
 
         var b = Browser.Login(m, "pw");
         b.Get("aspx/tj/attend_month_tj.aspx?menuId=41");
         Assert.DoesNotContain("btn_tj", b.Html);
         b.Post("btnSearch", new() { ["txtsdate"] = ym });
-        Assert.Contains(m, b.Html); Assert.Contains(e, b.Html); Assert.Contains(y, b.Html); Assert.DoesNotContain(x, b.Html);
+        Assert.Contains(m, b.Html); Assert.Contains(e, b.Html); Assert.Contains(y, b.Html); Assert.DoesNotContain(x, b.Html); Assert.DoesNotContain("串" + u, b.Html);
         b.Get("aspx/tj/leave_month.aspx?menuId=42");
         b.Post("btnSearch", new() { ["txtsdate"] = ym });
-        Assert.Contains(m, b.Html); Assert.Contains(e, b.Html); Assert.Contains(y, b.Html); Assert.DoesNotContain(x, b.Html);
+        Assert.Contains(m, b.Html); Assert.Contains(e, b.Html); Assert.Contains(y, b.Html); Assert.DoesNotContain(x, b.Html); Assert.DoesNotContain("串" + u, b.Html);
+        b.Get("aspx/tj/holiday_year_tj.aspx?menuId=43");
+        b.Post("btnSearch", new() { ["txtsdate"] = "2029" });
+        Assert.Contains(m, b.Html); Assert.Contains(e, b.Html); Assert.Contains(y, b.Html); Assert.DoesNotContain(x, b.Html); Assert.DoesNotContain("串" + u, b.Html);
 
         b = Browser.Login(e, "pw");
         b.Get("aspx/tj/attend_month_tj.aspx?menuId=41");

@@ -144,7 +144,7 @@ namespace selraria.aspx.tj
                     }
                     if (manager_per_id.Length > 0)
                     {
-                        swhere0 = swhere0 + " or (CHARINDEX(p.per_id,'" + manager_per_id + "')>0) ";
+                        swhere0 = swhere0 + " or (CHARINDEX(','+p.per_id+',','," + manager_per_id + ",')>0) ";
                     }
                 }
             }

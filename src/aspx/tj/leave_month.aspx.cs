@@ -168,7 +168,7 @@ namespace selraria.aspx.tj
                 }
                 if ((manager_per_id.Length > 0) && (rolelist.Contains("manager")))
                 {
-                    swhere0 = swhere0 + " or (charindex(per_id,'" + manager_per_id + "')>0) ";
+                    swhere0 = swhere0 + " or (charindex(','+per_id+',','," + manager_per_id + ",')>0) ";
                 }
             }
 
