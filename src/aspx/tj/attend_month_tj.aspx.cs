@@ -165,7 +165,7 @@ namespace selraria.aspx.tj
             }
             catch
             {
-                this.ShowMessage("没有相关数据!");
+                this.ShowMessage("查询失败!");
                 return;
             }
             string SortOrder = (string)this.ViewState["SortOrder"] + " " + (string)this.ViewState["OrderDire"];

@@ -186,7 +186,7 @@ namespace selraria.aspx.tj
             }
             catch
             {
-                this.ShowMessage("没有相关数据!");
+                this.ShowMessage("查询失败!");
                 return;
             }
 
