@@ -65,6 +65,12 @@ public class AttendanceTests
         b.Post("btnSave", new() { ["tb_feast_name"] = "国庆", ["txtsdate"] = "2026-10-01", ["txtedate"] = "2026-10-03" });
         Assert.Equal("保存成功!", b.Alert());
         Assert.Equal("3", Site.Id("select count(*) from t_kq_feast where feast_name='国庆'"));
+        // An empty start and an end before the start are refused, saving nothing.
+        b.Post("btnSave", new() { ["tb_feast_name"] = "错日T", ["txtsdate"] = "", ["txtedate"] = "2026-10-03" });
+        Assert.Equal("请输入正确的起止日期!", b.Alert());
+        b.Post("btnSave", new() { ["tb_feast_name"] = "错日T", ["txtsdate"] = "2026-10-03", ["txtedate"] = "2026-10-01" });
+        Assert.Equal("请输入正确的起止日期!", b.Alert());
+        Assert.Equal("0", Site.Id("select count(*) from t_kq_feast where feast_name='错日T'"));
         b.Post("btn_continue");
         Assert.Equal("", b.Fields()["tb_feast_name"]);
         Assert.Equal("", b.Fields()["txtsdate"]);
@@ -115,7 +121,9 @@ public class AttendanceTests
         Assert.EndsWith("ExpExcel.aspx", b.Url.AbsolutePath);
         Assert.Contains("乙考勤", b.Html);
         Assert.DoesNotContain("甲考勤", b.Html);
-        b.Get("aspx/kq/person.aspx?deptid=" + top + "&deptname=考勤部T&flag=1");
+        // The department name from the link is shown as text.
+        b.Get("aspx/kq/person.aspx?deptid=" + top + "&deptname=<b>考勤部T</b>&flag=1");
+        Assert.Contains(">&lt;b&gt;考勤部T&lt;/b&gt;</span>", b.Html);
         Assert.Contains("甲考勤", b.Html);
         Assert.DoesNotContain("乙考勤", b.Html);
     }
@@ -133,6 +141,8 @@ public class AttendanceTests
         Assert.Equal("0", Site.Id("select count(*) from t_kq_class where class_name='错时班T'"));
         b.Get("aspx/kq/rule.aspx?menuId=33");
         b.Post("btnDelete");
+        Assert.Equal("请选择一个类型!", b.Alert());
+        b.Post("btn_save", new() { ["tb_info_type"] = "改名规则T" });
         Assert.Equal("请选择一个类型!", b.Alert());
     }
 }

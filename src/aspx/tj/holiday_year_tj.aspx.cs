@@ -95,6 +95,12 @@ namespace selraria.aspx.tj
                 string deptid = hd_dept_id.Value;
                 if (deptid != "")
                 {
+                    long n;
+                    if (!long.TryParse(deptid, out n))
+                    {
+                        this.ShowMessage("没有相关数据!");
+                        return;
+                    }
                     sid = "";
                     getalldeptid(deptid);
                     if (sid == "")
@@ -135,7 +141,7 @@ namespace selraria.aspx.tj
                 }
                 if ((manager_per_id.Length > 0) && (rolelist.Contains("manager")))
                 {
-                    swhere0 = swhere0 + " or (charindex(p.per_id,'" + manager_per_id + "')>0) ";
+                    swhere0 = swhere0 + " or (charindex(','+p.per_id+',','," + manager_per_id + ",')>0) ";
                 }
             }
 
@@ -169,7 +175,7 @@ namespace selraria.aspx.tj
             }
             catch
             {
-                this.ShowMessage("没有相关数据!");
+                this.ShowMessage("查询失败!");
                 return;
             }
 
