@@ -124,7 +124,7 @@ namespace selraria.aspx.sys
                         //循环excel中数据并插入系统  这里不采用 批量插入或while循环插入是因为可以在错误中捕获它的行，方便找到哪行有问题
                         for (int i = 0; i < ds.Tables[0].Rows.Count; i++)  //循环数据行 从0开始
                         {
-                            sql = "insert into t_system_person(per_id,per_name,sex,dept_id,duty,work_time,pwd) values(";
+                            sql = "set XACT_ABORT ON begin tran insert into t_system_person(per_id,per_name,sex,dept_id,duty,work_time,pwd) values(";
                             cmd = new SqlCommand();
                             for (int j = 0; j < cols; j++)  //循环数据列 从0开始
                             {
@@ -176,7 +176,7 @@ namespace selraria.aspx.sys
                             sql += ")";
                             // The same batch gives the new person the role whose info_code is
                             // common.
-                            sql = sql + "declare @id varchar(30) set @id=(select convert(varchar,id) from t_system_baseinfo where info_code='common')  insert into t_system_role_user(role_id,per_id) values(@id,@p0) ";
+                            sql = sql + "declare @id varchar(30) set @id=(select convert(varchar,id) from t_system_baseinfo where info_code='common')  insert into t_system_role_user(role_id,per_id) values(@id,@p0) commit tran ";
 
                             // suc counts processed rows, so its value here is the 1-based data row
                             // number used in the failure list.

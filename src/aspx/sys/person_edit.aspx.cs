@@ -294,7 +294,7 @@ namespace selraria.aspx.sys
 				dr.Close();
 				con.sqlcon.Close();
 				sql="declare @worktime datetime " +
-					" begin tran " +
+					" set XACT_ABORT ON begin tran " +
 					" set @worktime="+jobtime+
 					" insert into t_system_person(per_id,per_name,sex,dept_id,duty,marriage_state,work_time,pwd,memo,manager_dept_id,manager_dept_name,manager_per_id,manager_per_name) values('"+sqlstr(per_id)+"','"+sqlstr(per_name)+"','"+sex+"','"+sqlstr(deptid)+"','"+sqlstr(prof)+"','"+sqlstr(marriage)+"',@worktime,'"+sqlstr(pwd)+"','"+sqlstr(memo)+"','"+sqlstr(managerdeptid)+"','"+sqlstr(managerdeptname)+"','"+sqlstr(managerperid)+"','"+sqlstr(managerpername)+"')";
 				try
@@ -327,7 +327,7 @@ namespace selraria.aspx.sys
 			else
 			{
 				sql="declare @worktime datetime " +
-					" begin tran " +
+					" set XACT_ABORT ON begin tran " +
 					" set @worktime="+jobtime+"" +
 					"  update t_system_person " +
 					"set per_id='"+sqlstr(per_id)+"',per_name='"+sqlstr(per_name)+"',sex='"+sex+"',dept_id='"+sqlstr(deptid)+"',duty='"+sqlstr(prof)+"',marriage_state='"+sqlstr(marriage)+"',work_time=@worktime,pwd='"+sqlstr(pwd)+"',memo='"+sqlstr(memo)+"',manager_dept_id='"+sqlstr(managerdeptid)+"',manager_dept_name='"+sqlstr(managerdeptname)+"',manager_per_id='"+sqlstr(managerperid)+"',manager_per_name='"+sqlstr(managerpername)+"' where id='"+sqlstr(id)+"'";

@@ -270,7 +270,7 @@ namespace selraria.aspx.sys
             
             
             
-            string sql = @"begin tran 
+            string sql = @"set XACT_ABORT ON begin tran 
                     TRUNCATE TABLE t_kq_arrange_class
                     TRUNCATE TABLE t_kq_arrange_define
                     TRUNCATE TABLE t_kq_attend_day
@@ -316,7 +316,7 @@ namespace selraria.aspx.sys
         //清除时间数据
         protected void btn_ok_Click(object sender, System.EventArgs e)
         {
-            string sql = "begin tran ";
+            string sql = "set XACT_ABORT ON begin tran ";
             string e_date=txt_e_date.Value;
             if (rb1.Checked)
             {
