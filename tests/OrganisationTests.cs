@@ -80,6 +80,12 @@ public class OrganisationTests
         b.Post("Pager1$btn_del", new() { ["tbhSelectID"] = cid });
         Assert.Equal("删除成功!", b.Alert());
         Assert.Equal(0, Site.Scalar("select count(*) from t_system_person where id=@i", ("@i", cid)));
+        // The department name shows as text; a column the list doesn't offer filters nothing.
+        b.Get("aspx/sys/person.aspx?deptid=" + d + "&deptname=<b>" + dn + "</b>&tj=sex&value=女");
+        Assert.Contains("&lt;b&gt;" + dn, b.Html);
+        Assert.Contains(boss, b.Html);
+        b.Post("Pager1$btn_add");
+        Assert.DoesNotContain("<b>", b.Html);
 
         for (int i = 0; i < 6; i++) Site.AddPerson(boss + "x" + i, d);
         b.Get(list);
@@ -143,6 +149,8 @@ public class OrganisationTests
         var b = Browser.Login();
         b.Get("aspx/sys/department.aspx");
         b.Post("btnDelete");
+        Assert.Equal("请选择一个部门!", b.Alert());
+        b.Post("btnModify");
         Assert.Equal("请选择一个部门!", b.Alert());
 
         b.Get("aspx/sys/person_edit.aspx?id=&deptid=1&deptname=x");

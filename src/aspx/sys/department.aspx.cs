@@ -156,6 +156,11 @@ namespace selraria.aspx.sys
 
 		protected void btnModify_Click(object sender, System.EventArgs e)
 		{
+			if(tvDept.SelectedNodeIndex==string.Empty)
+			{
+				ShowMessage("请选择一个部门!");
+				return;
+			}
 			string id=tvDept.GetNodeFromIndex(tvDept.SelectedNodeIndex).NodeData;
 			url="../ShowModal.aspx?url=sys/department_edit.aspx?action=modi~id=" + id + "~title=部门信息";
 		}

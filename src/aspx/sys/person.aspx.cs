@@ -138,7 +138,7 @@ namespace selraria.aspx.sys
                     hd_deptid.Value = deptid;
                     hd_deptname.Value = deptname;
                 }
-                lblShowMsg.Text = deptname;
+                lblShowMsg.Text = Server.HtmlEncode(deptname);
                 this.tj = Request.Params["tj"];
                 txtvalue = Request.Params["value"];
                 if (txtvalue != "" && txtvalue != null)
@@ -194,7 +194,7 @@ namespace selraria.aspx.sys
             if (Pager1.msg == "add")
             {
                 string id = "";
-                url = "../ShowModal.aspx?url=sys/person_edit.aspx?id=" + id + "~deptname=" + deptname + "~deptid=" + deptid;
+                url = "../ShowModal.aspx?url=sys/person_edit.aspx?id=" + id + "~deptname=" + System.Web.HttpUtility.JavaScriptStringEncode(deptname) + "~deptid=" + deptid;
             }
             else if (Pager1.msg == "del")
             {
@@ -251,7 +251,7 @@ namespace selraria.aspx.sys
         private void DataGridDataBind()
         {
             string select;
-            if ((txtvalue == "") || (txtvalue == null))
+            if ((txtvalue == "") || (txtvalue == null) || (ddl_tj.Items.FindByValue(tj) == null))
                 select = " ";
             else
                 select = " and " + tj + " like '%" + txtvalue.Replace("'", "''") + "%'";
