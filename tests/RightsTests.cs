@@ -44,7 +44,7 @@ public class RightsTests
     [Fact]
     public void RoleMembersGrowAndShrinkTheirMenu()
     {
-        string p = Person();
+        string p = Person(), q = Person(2);
         Assert.DoesNotContain("请假申请", Menu(p));
         var b = Browser.Login();
         Assert.Contains("system_role.aspx", b.Get("aspx/sys/frm_role_user.aspx?menuId=13"));
@@ -56,6 +56,8 @@ public class RightsTests
         Assert.DoesNotContain(">admin<", b.Html);
         b.Post("btnAdd", new() { ["tbhSelectID"] = p });
         Assert.Equal("操作成功!", b.Alert());
+        // The members' list keeps its own (empty) search.
+        Assert.Contains(">" + q + "<", b.Html);
         b.Post("btnSearch", new() { ["dropListChosen"] = "p.per_name", ["txtChosen"] = p });
         Assert.Contains(">" + p + "<", b.Html);
         Assert.Contains("请假申请", Menu(p));
@@ -137,13 +139,18 @@ public class RightsTests
         b.Get("aspx/sys/fieldinfo.aspx?typeId=婚姻状况");
         // A double-click edit returns to this type's list.
         Assert.Contains($"Ondbclk('sys/fieldinfo_modify.aspx','{id}','450px','250px','fieldinfo.aspx?typeId=婚姻状况')", WebUtility.HtmlDecode(b.Html));
-        b.Post("btn_modify", new() { [Box(b, "离异")] = "丧偶" });
+        b.Post("btn_modify", new() { [Box(b, "离异")] = "丧偶", [Box(b, "未婚").Replace("info_name", "info_desc")] = "单身" });
         Assert.Equal("全部更新成功!", b.Alert());
         Assert.Equal("丧偶", Site.Scalar("select info_name from t_system_baseinfo where id=" + id));
+        // Row 9, the first one the grid leaves open, is saved from the grid and from its edit page.
+        Assert.Equal("单身", Site.Scalar("select info_desc from t_system_baseinfo where id=9"));
         b.Post("Pager1$btn_del", new() { ["hd"] = id });
         Assert.Equal("删除成功!", b.Alert());
         Assert.Contains("parent.frames.base.location='baseinfo.aspx'", b.Html);
         Assert.Null(Site.Scalar("select id from t_system_baseinfo where id=" + id));
+        b.Get("aspx/sys/fieldinfo_modify.aspx?id=9");
+        b.Post("btnsave", new() { ["tb_info_desc"] = "未婚配" });
+        Assert.Equal("未婚配", Site.Scalar("select info_desc from t_system_baseinfo where id=9"));
     }
 
     [Fact]
@@ -154,8 +161,9 @@ public class RightsTests
         Assert.Contains("请从左边列表选择角色", b.Get("aspx/sys/roleusers.aspx"));
         Assert.Contains("请从左边列表选择角色", b.Get("aspx/sys/menu.aspx"));
         Assert.Contains("请从左边列表选择人员", b.Get("aspx/sys/userright.aspx"));
-        // Nobody ticked, or no search text.
-        b.Get("aspx/sys/roleusers.aspx?roleid=2&rolename=x");
+        // The role's name shows as text. Nobody ticked, or no search text.
+        b.Get("aspx/sys/roleusers.aspx?roleid=2&rolename=<b>x</b>");
+        Assert.Contains("&lt;b&gt;x", b.Html);
         b.Post("btnAdd");
         Assert.Equal("请选择人员!", b.Alert());
         b.Post("btnDelete");

@@ -36,7 +36,7 @@ namespace selraria.aspx.sys
 		
 		public string tj
         {
-            get{ return this.ViewState["tj"].ToString(); }
+            get{ return Convert.ToString(this.ViewState["tj"]); }
             set{this.ViewState["tj"]=value;}
         }
 		
@@ -273,7 +273,7 @@ namespace selraria.aspx.sys
 					+",info_desc='"+info_desc+"'"
 					+",info_name='"+info_name+"'"
 					+" where id='"+mainID+"'"
-					+" and id>9" ;
+					+" and id>8" ;
 				
 				irecord= irecord+1;	
 					

@@ -41,7 +41,7 @@ namespace selraria.aspx.sys
 			if(id==null || id=="")
 				sql="insert into t_system_baseinfo(info_type,sort_id,info_code,info_name,info_desc) values(@type,@sort_id,@info_code,@info_name,@info_desc)";
 			else
-				sql="update t_system_baseinfo set sort_id=@sort_id,info_code=@info_code,info_name=@info_name,info_desc=@info_desc where id=@id and id>9";
+				sql="update t_system_baseinfo set sort_id=@sort_id,info_code=@info_code,info_name=@info_name,info_desc=@info_desc where id=@id and id>8";
 			try
 			{
 				con.executesql(sql,new SqlParameter("@id",id==null?"":id),new SqlParameter("@type",Request.QueryString["typeid"]==null?"":Request.QueryString["typeid"]),

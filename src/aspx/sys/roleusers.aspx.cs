@@ -93,6 +93,36 @@ namespace selraria.aspx.sys
 					return (string)o;
 			}
 		}
+		public string dropValue2
+		{
+			set
+			{
+				ViewState["dropValue2"]=value;
+			}
+			get
+			{
+				object o=ViewState["dropValue2"];
+				if(o==null)
+					return "";
+				else
+					return (string)o;
+			}
+		}
+		public string txtConVal2
+		{
+			set
+			{
+				ViewState["txtConVal2"]=value;
+			}
+			get
+			{
+				object o=ViewState["txtConVal2"];
+				if(o==null)
+					return "";
+				else
+					return (string)o;
+			}
+		}
 		public string rownum
 		{
 			set
@@ -153,8 +183,8 @@ namespace selraria.aspx.sys
 					return;
 				}
 				ViewState["SortOrder"] = "id";
-				ViewState["OrderDire"] = "desc" ;               
-				lblGroupName.Text =rolename ;
+				ViewState["OrderDire"] = "Desc" ;               
+				lblGroupName.Text =Server.HtmlEncode(rolename) ;
 				BindData1();
 				BindData2();
 			}
@@ -240,10 +270,10 @@ namespace selraria.aspx.sys
 			string strSql;
 			DataView dv;
 			string sql;
-			if(txtConVal=="" || txtConVal==null)
+			if(txtConVal2=="" || txtConVal2==null)
 				condition="";
 			else
-				condition=" and "+ dropValue + " like '%"+ txtConVal.Replace("'","''") +"%'";
+				condition=" and "+ dropValue2 + " like '%"+ txtConVal2.Replace("'","''") +"%'";
 
 			strSql="select p.id,p.per_id,p.per_name,p.dept_id,p.duty,d.dept_name "+ 
 				" from t_system_person p,t_system_department d"+
@@ -390,11 +420,11 @@ namespace selraria.aspx.sys
 		//查询Choosing列表
 		protected void btnQuery_Click(object sender, System.EventArgs e)
 		{
-			dropValue=dropListChoosing.SelectedValue;
-			txtConVal=txtChoosing.Text;
-			if((dropValue!="" && dropValue!=null))
+			dropValue2=dropListChoosing.SelectedValue;
+			txtConVal2=txtChoosing.Text;
+			if((dropValue2!="" && dropValue2!=null))
 			{
-				if(txtConVal=="" || txtConVal==null)
+				if(txtConVal2=="" || txtConVal2==null)
 				{
 					ShowMessage("请输入条件!");
 					return;
