@@ -62,6 +62,8 @@ public class OrganisationTests
             Assert.Equal(dn, b.Fields()["tb_dept"]);
             b.Post("btn_save", new() { ["tb_per_id"] = id, ["tb_per_name"] = name, ["tb_pwd"] = "pw", [box] = role, ["hd_kq_dept"] = kq, ["tb_kq_dept"] = kq == "" ? "" : dn, ["hd_perid"] = kq == "" ? "" : clerk });
             Assert.Equal("保存成功!", b.Alert());
+            b.Post("btn_save", new() { ["tb_pwd"] = "pw", ["tb_memo"] = "再存" });
+            Assert.Equal("再存", Site.Scalar("select memo from t_system_person where per_id=@p", ("@p", id)));
         }
         Assert.Equal(d.ToString(), Site.Scalar("select manager_dept_id from t_system_person where per_id=@p", ("@p", boss)));
         Assert.Equal(2, Site.Scalar("select role_id from t_system_role_user where per_id=@p", ("@p", boss)));

@@ -313,6 +313,7 @@ namespace selraria.aspx.sys
 					con.executesql(sql);
 					ShowMessage("保存成功!");
 					isnew=false;
+					id=con.getdatatable("select id from t_system_person where per_id=@per_id","a",new SqlParameter("@per_id",per_id)).Rows[0]["id"].ToString();
 				}
 				catch (Exception ex)
 				{
