@@ -201,6 +201,8 @@ namespace selraria
         public pagebase()
         {
         }
+        //上传附件时不允许的文件类型（服务器会执行的文件）
+        protected const string ServerFileTypes = ",.aspx,.ashx,.asmx,.axd,.svc,.rem,.soap,.xoml,.xamlx,.cshtml,.vbhtml,.asax,.ascx,.master,.config,.cs,.vb,.asp,.asa,.cer,";
         private static string SqlText(string value)
         {
             //转义SQL字符串中的单引号

@@ -511,7 +511,7 @@ namespace selraria.aspx.jq
                 string ptime = DateTime.Now.ToString("yyyyMMddhhmmss");   //获取当前时间
                 string newname = name + ptime + extension;  //合并成新的文件名及扩展名
                 string allPath = Server.MapPath("../../upfile/") + newname; //存放于哪个物理路径，以绝对路径保存
-                if (",.aspx,.ashx,.asmx,.axd,.svc,.rem,.soap,.xoml,.xamlx,.cshtml,.vbhtml,.asax,.ascx,.master,.config,.cs,.vb,.asp,.asa,.cer,".Contains("," + extension.Trim().ToLower() + ","))
+                if (ServerFileTypes.Contains("," + extension.Trim().ToLower() + ","))
                 {
                     ShowMessage("不允许上传该类型的文件!");
                 }

@@ -693,7 +693,7 @@ namespace selraria.aspx.jq
                 string phyfilename = name + newtime + ext;
                 string savepath = Server.MapPath("../../upfile/") + phyfilename;
 
-                if (",.aspx,.ashx,.asmx,.axd,.svc,.rem,.soap,.xoml,.xamlx,.cshtml,.vbhtml,.asax,.ascx,.master,.config,.cs,.vb,.asp,.asa,.cer,".Contains("," + ext.Trim().ToLower() + ","))
+                if (ServerFileTypes.Contains("," + ext.Trim().ToLower() + ","))
                 {
                     ShowMessage("不允许上传该类型的文件!");
                 }

@@ -715,7 +715,7 @@ namespace selraria.aspx.jq
                 string fn_id = DateTime.Now.ToString("yyyyMMddhhmmss");
                 string path = preStr + fn_id + suffix;
                 string _path = Server.MapPath("../../upfile/") + path;
-                if (",.aspx,.ashx,.asmx,.axd,.svc,.rem,.soap,.xoml,.xamlx,.cshtml,.vbhtml,.asax,.ascx,.master,.config,.cs,.vb,.asp,.asa,.cer,".Contains("," + suffix.Trim().ToLower() + ","))
+                if (ServerFileTypes.Contains("," + suffix.Trim().ToLower() + ","))
                 {
                     ShowMessage("不允许上传该类型的文件!");
                 }
