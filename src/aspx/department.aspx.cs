@@ -22,9 +22,9 @@ namespace selraria.aspx
             string filterExpression = "parent_id = " + intFather.ToString();
             string sort = "sort_id";
             string sqlString = "select * from t_system_department";
-            System.Data.DataSet set = this.con.getdataset(sqlString);
-            System.Data.DataRow[] rowArray = set.Tables[0].Select(filterExpression, sort);
-            foreach (System.Data.DataRow row in rowArray)
+            System.Data.DataSet ds = this.con.getdataset(sqlString);
+            System.Data.DataRow[] drrSub = ds.Tables[0].Select(filterExpression, sort);
+            foreach (System.Data.DataRow row in drrSub)
             {
                 nodeIn = new TreeNode();
                 nodeIn.Text = row["dept_Name"].ToString();
@@ -74,12 +74,12 @@ namespace selraria.aspx
         {
             get
             {
-                object obj2 = this.ViewState["flag"];
-                if (obj2 == null)
+                object obj = this.ViewState["flag"];
+                if (obj == null)
                 {
                     return "0";
                 }
-                return (string)obj2;
+                return (string)obj;
             }
             set
             {

@@ -128,12 +128,12 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = this.ViewState["deptid"];
-                if (obj2 == null)
+                object obj = this.ViewState["deptid"];
+                if (obj == null)
                 {
                     return string.Empty;
                 }
-                return (string)obj2;
+                return (string)obj;
             }
             set
             {
@@ -145,12 +145,12 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = this.ViewState["isnew"];
-                if (obj2 == null)
+                object obj = this.ViewState["isnew"];
+                if (obj == null)
                 {
                     return true;
                 }
-                return (bool)obj2;
+                return (bool)obj;
             }
             set
             {

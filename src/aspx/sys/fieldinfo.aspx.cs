@@ -320,8 +320,7 @@ namespace selraria.aspx.sys
 				}
 				string id=gdv.DataKeys[e.Row.RowIndex].Value.ToString();
 				e.Row.Attributes.Add("onclick","OnRowClick('gdv','hd','"+id+"')");
-				string str2="sys/fieldinfo_modify.aspx";
-				e.Row.Attributes.Add("ondblclick","Ondbclk('"+str2+"','"+id+"','450px','250px','fieldinfo.aspx?typeId="+type_id+"')");
+				e.Row.Attributes.Add("ondblclick","Ondbclk('sys/fieldinfo_modify.aspx','"+id+"','450px','250px','fieldinfo.aspx?typeId="+type_id+"')");
 				
 			}
 		}

@@ -65,8 +65,8 @@ namespace selraria.aspx.sys
                 {
                     if (d.ItemIndex >= 0)
                     {
-                        HtmlInputHidden obj1 = (HtmlInputHidden)d.FindControl("hdnChanged");
-                        if (obj1.Value == "1")
+                        HtmlInputHidden hdnChanged = (HtmlInputHidden)d.FindControl("hdnChanged");
+                        if (hdnChanged.Value == "1")
                         {
                             SqlCommand cmd = new SqlCommand("proc_SYSTEM_ROLE_RIGHT_Update", this.con.sqlcon);
                             cmd.CommandType = CommandType.StoredProcedure;
@@ -80,10 +80,9 @@ namespace selraria.aspx.sys
                                 cmd.ExecuteNonQuery();
                                 base.ShowMessage("保存成功!");
                             }
-                            catch (Exception exception)
+                            catch (Exception ex)
                             {
-                                string ex = exception.Message;
-                                base.ShowMessage("保存失败!" + ex);
+                                base.ShowMessage("保存失败!" + ex.Message);
                             }
                             finally
                             {
@@ -150,10 +149,10 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = this.ViewState["rolename"];
-                if (obj2 != null)
+                object obj = this.ViewState["rolename"];
+                if (obj != null)
                 {
-                    return (string)obj2;
+                    return (string)obj;
                 }
                 return "";
             }
@@ -167,10 +166,10 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = this.ViewState["roleid"];
-                if (obj2 != null)
+                object obj = this.ViewState["roleid"];
+                if (obj != null)
                 {
-                    return (string)obj2;
+                    return (string)obj;
                 }
                 return "-1";
             }
@@ -184,12 +183,12 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = Session["CurrentPageIndex"];
-                if (obj2 == null)
+                object obj = Session["CurrentPageIndex"];
+                if (obj == null)
                 {
                     return 1;
                 }
-                return (int)obj2;
+                return (int)obj;
             }
             set
             {
@@ -205,12 +204,12 @@ namespace selraria.aspx.sys
             }
             get
             {
-                object obj2 = Session["page"];
-                if (obj2 == null)
+                object obj = Session["page"];
+                if (obj == null)
                 {
                     return "15";
                 }
-                return (string)obj2;
+                return (string)obj;
             }
         }
     }

@@ -34,11 +34,11 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object tj = this.ViewState["tj"];
-                if (tj == null)
+                object obj = this.ViewState["tj"];
+                if (obj == null)
                     return "";
                 else
-                    return (string)tj;
+                    return (string)obj;
             }
             set
             {
@@ -50,11 +50,11 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object txtvalue = this.ViewState["txtvalue"];
-                if (txtvalue == null)
+                object obj = this.ViewState["txtvalue"];
+                if (obj == null)
                     return "";
                 else
-                    return (string)txtvalue;
+                    return (string)obj;
             }
             set
             {
@@ -66,11 +66,11 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object page = Session["page"];
-                if (page == null)
+                object obj = Session["page"];
+                if (obj == null)
                     return "10";
                 else
-                    return (string)page;
+                    return (string)obj;
             }
             set
             {
@@ -82,11 +82,11 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object CurrentPageIndex = Session["CurrentPageIndex"];
-                if (CurrentPageIndex == null)
+                object obj = Session["CurrentPageIndex"];
+                if (obj == null)
                     return 1;
                 else
-                    return (int)CurrentPageIndex;
+                    return (int)obj;
             }
             set
             {
@@ -98,11 +98,11 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object deptid = this.ViewState["deptid"];
-                if (deptid == null)
+                object obj = this.ViewState["deptid"];
+                if (obj == null)
                     return "-1";
                 else
-                    return (string)deptid;
+                    return (string)obj;
             }
             set
             {
@@ -114,11 +114,11 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object deptname = this.ViewState["deptname"];
-                if (deptname == null)
+                object obj = this.ViewState["deptname"];
+                if (obj == null)
                     return string.Empty;
                 else
-                    return (string)deptname;
+                    return (string)obj;
             }
             set
             {

@@ -27,7 +27,6 @@ namespace selraria.aspx.sys
         {
             DataView dv;
             string SortExpr;
-            string str2;
             if ((this.txtvalue == "") || (this.txtvalue == null) || (this.ddl_tj.Items.FindByValue(this.tj) == null))
             {
                 this.swhere = " ";
@@ -54,9 +53,7 @@ namespace selraria.aspx.sys
             this.Pager1.CurrentPageIndex = this.currentPage;
             this.Pager1.SetPageGridView(this.gdv);
             this.gdv.DataSource = dv;
-            str2 = "per_id";
-
-            this.gdv.DataKeyNames = new string[] { str2 };
+            this.gdv.DataKeyNames = new string[] { "per_id" };
             this.gdv.DataBind();
         }
 
@@ -169,10 +166,10 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = this.ViewState["id"];
-                if (obj2 != null)
+                object obj = this.ViewState["id"];
+                if (obj != null)
                 {
-                    return (string)obj2;
+                    return (string)obj;
                 }
                 return "";
             }
@@ -186,12 +183,12 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = Session["CurrentPageIndex"];
-                if (obj2 == null)
+                object obj = Session["CurrentPageIndex"];
+                if (obj == null)
                 {
                     return 1;
                 }
-                return (int)obj2;
+                return (int)obj;
             }
             set
             {
@@ -207,12 +204,12 @@ namespace selraria.aspx.sys
             }
             get
             {
-                object obj2 = Session["page"];
-                if (obj2 == null)
+                object obj = Session["page"];
+                if (obj == null)
                 {
                     return "10";
                 }
-                return (string)obj2;
+                return (string)obj;
             }
         }
 
@@ -220,10 +217,10 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = this.ViewState["tj"];
-                if (obj2 != null)
+                object obj = this.ViewState["tj"];
+                if (obj != null)
                 {
-                    return (string)obj2;
+                    return (string)obj;
                 }
                 return "";
             }
@@ -237,10 +234,10 @@ namespace selraria.aspx.sys
         {
             get
             {
-                object obj2 = this.ViewState["txtvalue"];
-                if (obj2 != null)
+                object obj = this.ViewState["txtvalue"];
+                if (obj != null)
                 {
-                    return (string)obj2;
+                    return (string)obj;
                 }
                 return "";
             }
