@@ -41,7 +41,7 @@ namespace selraria.aspx.jq
             }
             set
             {
-                this.ViewState["isnew"] = (object)value;
+                this.ViewState["isnew"] = value;
             }
         }
         public string id
@@ -56,7 +56,7 @@ namespace selraria.aspx.jq
             }
             set
             {
-                this.ViewState["id"] = (object)value;
+                this.ViewState["id"] = value;
             }
         }
         public string flowid
@@ -71,7 +71,7 @@ namespace selraria.aspx.jq
             }
             set
             {
-                this.ViewState["flowid"] = (object)value;
+                this.ViewState["flowid"] = value;
             }
         }
 
