@@ -351,20 +351,20 @@ namespace selraria.aspx.jq
                 }
             }
             string flow_id = get_flow(hd);
-            string next_role_id = "";string next_manid = "";
+            string cur_ap_role = "";string next_manid = "";
             if (ddl_flow.SelectedValue == "0")
             {
                 if (approve_state == "4") approve_state = "1";
                 if (approve_state == "1")
                 {
-                    next_role_id = get_role(perid, "1");
+                    cur_ap_role = get_role(perid, "1");
                 }
                 else
                 {
-                    next_role_id = cur_approve_role;
+                    cur_ap_role = cur_approve_role;
                 }
                 if (approve_state == "1")
-                    flow1(flow_id, days, next_role_id, out cur_role, out next_state, out cur_id);
+                    flow1(flow_id, days, cur_ap_role, out cur_role, out next_state, out cur_id);
                 else
                     flow2(days, this.cur_id, out cur_role, out next_state, out cur_id); 
                 if (next_state == "")
@@ -381,11 +381,11 @@ namespace selraria.aspx.jq
                 }
                 if (approve_state == "1")
                 {
-                    next_role_id = get_role(perid, "1");
+                    cur_ap_role = get_role(perid, "1");
                 }
                 else
                 {
-                    next_role_id = get_role(approveid, "2");
+                    cur_ap_role = get_role(approveid, "2");
                 }
                 if (approve_state == "2")
                 {
@@ -441,14 +441,14 @@ namespace selraria.aspx.jq
                 sql1 = " set XACT_ABORT ON begin tran " + deduct + " update t_holiday_apply set cur_approve_role='" + cur_role + "',approve_state='" +
                   next_state + "',cur_id='" + cur_id + "',all_approve_man=isnull(all_approve_man,'')+','+'"+sqlstr(cur_manid)+"',cur_approve_man='" + sqlstr(cur_manid) + "',approve_days=" + days_num +
                                      ", approve_end_date='" + dt + "'  where id=" + id +
-                      " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values(" + id + ",'" + sqlstr(cur_manid) + "','" + dt + "','" + sqlstr(approve_opinion) + "',1,'" + next_role_id + "') if(@@ERROR<>0) begin rollback tran return end commit tran ";
+                      " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values(" + id + ",'" + sqlstr(cur_manid) + "','" + dt + "','" + sqlstr(approve_opinion) + "',1,'" + cur_ap_role + "') if(@@ERROR<>0) begin rollback tran return end commit tran ";
             }
             else
             {
                 sql1 = " set XACT_ABORT ON begin tran " + deduct + " update t_holiday_apply set next_approve_man='" + sqlstr(next_manid) +  "',approve_state='" +
                   approve_state + "',cur_approve_man='" + sqlstr(cur_manid) + "',all_approve_man=isnull(all_approve_man,'')+','+'" + sqlstr(cur_manid) + "',approve_days="+days_num+ 
                                      ", approve_end_date='" + dt + "'  where id=" + id +
-            " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values(" + id + ",'" + sqlstr(cur_manid) + "','" + dt + "','" + sqlstr(approve_opinion) + "',1,'" + next_role_id + "') if(@@ERROR<>0) begin rollback tran return end commit tran ";
+            " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values(" + id + ",'" + sqlstr(cur_manid) + "','" + dt + "','" + sqlstr(approve_opinion) + "',1,'" + cur_ap_role + "') if(@@ERROR<>0) begin rollback tran return end commit tran ";
             }
              try
             {
@@ -545,10 +545,10 @@ namespace selraria.aspx.jq
             {
                 return;
             }
-            string code = fgv.DataKeys[e.RowIndex].Value.ToString();
-            string sql = "delete from t_file where id=" + code;
-            string test = fgv.Rows[e.RowIndex].Cells[1].Text.ToString();
-            string a_file = Server.MapPath("../../upfile/") + test;
+            string file_id = fgv.DataKeys[e.RowIndex].Value.ToString();
+            string sql = "delete from t_file where id=" + file_id;
+            string phyname = fgv.Rows[e.RowIndex].Cells[1].Text.ToString();
+            string a_file = Server.MapPath("../../upfile/") + phyname;
             if (File.Exists(a_file))
             {
                 try

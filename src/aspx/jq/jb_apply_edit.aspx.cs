@@ -388,7 +388,7 @@ namespace selraria.aspx.jq
                 flow_type = "1";
                 next_approve_man = hd_next_approve_id.Value;
             }
-            string per = hd_perid.Value;
+            string perid = hd_perid.Value;
             string approve_state = ddl_approve_state.SelectedValue;
             string apply_date = txt_apply_date.Value;
 
@@ -403,10 +403,10 @@ namespace selraria.aspx.jq
             string reason = tb_reason.Text.ToString();
             string creater = hd_creater.Value;
             string create_date = tb_create_date.Text;
-            string dept = get_deptid(per);
+            string dept = get_deptid(perid);
 
             sql = @"select * from t_holiday_apply where s_date<=convert(datetime,'" + sql_str(edate) + @"') 
-                and (case hd_cancel when 0 then e_date else cancel_date end)>=convert(datetime,'" + sql_str(sdate) + @"')" + (isnew ? "" : " and id<>" + id) + " and per_id='" + sql_str(per) + "'";
+                and (case hd_cancel when 0 then e_date else cancel_date end)>=convert(datetime,'" + sql_str(sdate) + @"')" + (isnew ? "" : " and id<>" + id) + " and per_id='" + sql_str(perid) + "'";
             DataTable dt = con.getdatatable(sql, "temp");
             if (isnew)
             {
@@ -427,8 +427,8 @@ namespace selraria.aspx.jq
             if (isnew)
             {
                 sql = @"insert into t_holiday_apply(flow_type,per_id,hd_id,apply_date,s_date,e_date,apply_days,approve_days,reason,creater,
-                        create_date,dept_id,approve_state,next_approve_man,all_approve_man) values('" + flow_type + "','" + sql_str(per) + "'," + hd_id + @",convert(datetime,'" + sql_str(apply_date) + @"'),
-                        convert(datetime,'" + sql_str(sdate) + @"'),convert(datetime,'" + sql_str(edate) + "')," + apply_days + "," + approve_days + ",'" + sql_str(reason) + "','" + sql_str(creater) + "',convert(datetime,'" + sql_str(create_date) + "')," + dept + ",'" + sql_str(approve_state) + "','" + sql_str(next_approve_man) + "','" + sql_str(per) + "') ";
+                        create_date,dept_id,approve_state,next_approve_man,all_approve_man) values('" + flow_type + "','" + sql_str(perid) + "'," + hd_id + @",convert(datetime,'" + sql_str(apply_date) + @"'),
+                        convert(datetime,'" + sql_str(sdate) + @"'),convert(datetime,'" + sql_str(edate) + "')," + apply_days + "," + approve_days + ",'" + sql_str(reason) + "','" + sql_str(creater) + "',convert(datetime,'" + sql_str(create_date) + "')," + dept + ",'" + sql_str(approve_state) + "','" + sql_str(next_approve_man) + "','" + sql_str(perid) + "') ";
                 try
                 {
                     SqlDataReader dr = con.getdatareader(sql + " select scope_identity() id");
@@ -451,7 +451,7 @@ namespace selraria.aspx.jq
             }
             else
             {
-                sql = @" update t_holiday_apply set flow_type='" + flow_type + @"',per_id='" + sql_str(per) + "',dept_id=" + dept + ",hd_id=" + hd_id + ",s_date='" + sql_str(sdate) + "',e_date='" + sql_str(edate) + "',apply_days=" + apply_days + ",approve_days=" + approve_days + ",reason='" + sql_str(reason) + @"',next_approve_man='" + sql_str(next_approve_man) + @"' 
+                sql = @" update t_holiday_apply set flow_type='" + flow_type + @"',per_id='" + sql_str(perid) + "',dept_id=" + dept + ",hd_id=" + hd_id + ",s_date='" + sql_str(sdate) + "',e_date='" + sql_str(edate) + "',apply_days=" + apply_days + ",approve_days=" + approve_days + ",reason='" + sql_str(reason) + @"',next_approve_man='" + sql_str(next_approve_man) + @"' 
                         where id=" + id;
                 try
                 {
@@ -468,7 +468,7 @@ namespace selraria.aspx.jq
         protected void btn_submit_Click(object sender, EventArgs e)
         {
             string runing_approve_role = "";
-            string next_approve_role = "";
+            string next_state = "";
             string next_id = "";
             string approve_state = ddl_approve_state.SelectedValue;
             string perid = hd_perid.Value;
@@ -498,7 +498,7 @@ namespace selraria.aspx.jq
                     note = "同意。";
                 }
             }
-            string role_id = get_flow(hd_id);
+            string flow_id = get_flow(hd_id);
             string cur_approve_role = "";
             string next_approve_man = "";
            
@@ -516,12 +516,12 @@ namespace selraria.aspx.jq
                     }
                     
 
-                        if (approve_state == "1") flow1(role_id, approve_days, cur_approve_role, out runing_approve_role, out next_approve_role, out next_id);
-                        else flow2(approve_days, cur_id, out runing_approve_role, out next_approve_role, out next_id);
+                        if (approve_state == "1") flow1(flow_id, approve_days, cur_approve_role, out runing_approve_role, out next_state, out next_id);
+                        else flow2(approve_days, cur_id, out runing_approve_role, out next_state, out next_id);
 
 
 
-                    if (next_approve_role == "")
+                    if (next_state == "")
                     {
                         ShowMessage("下一步流程没定义!");
                         return;
@@ -586,7 +586,7 @@ namespace selraria.aspx.jq
              //用事务
              if (ddl_flow.SelectedValue == "0")
             {
-                sql1 = @" begin tran update t_holiday_apply set cur_approve_role='" + runing_approve_role + @"',approve_state='" + next_approve_role + @"',cur_id='" + next_id + @"',
+                sql1 = @" begin tran update t_holiday_apply set cur_approve_role='" + runing_approve_role + @"',approve_state='" + next_state + @"',cur_id='" + next_id + @"',
                         all_approve_man=isnull(all_approve_man,'')+','+'" + sql_str(cur_approve_man) + @"',cur_approve_man='" + sql_str(cur_approve_man) + @"',approve_days=" + approve_days + @", approve_end_date='" + end_date + @"'
                         where id=" + id + @" insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role) 
                         values(" + id + @",'" + sql_str(cur_approve_man) + @"','" + end_date + @"','" + sql_str(note) + @"',1,'" + cur_approve_role + @"') 

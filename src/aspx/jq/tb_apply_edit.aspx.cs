@@ -388,17 +388,17 @@ namespace selraria.aspx.jq
             }
             string hd_name = ddl_hd.SelectedItem.Text;
             string hd_id = ddl_hd.SelectedValue.ToString();
-            string next = "";
-            string next_flow = "";
+            string flow_type = "";
+            string next_approve_man = "";
             if (ddl_flow.SelectedValue == "0")
-                next = "0";
+                flow_type = "0";
             else
             {
-                next = "1";
-                next_flow = sqlstr(hd_next_approve_id.Value);
+                flow_type = "1";
+                next_approve_man = sqlstr(hd_next_approve_id.Value);
             }
 
-            string hd_perid = sqlstr(this.hd_perid.Value);
+            string perid = sqlstr(this.hd_perid.Value);
             string approve_state = sqlstr(ddl_approve_state.SelectedValue);
             string apply_date = sqlstr(txt_apply_date.Value);//申请时间，页面加载时自动显示，可编辑
             string stime = sqlstr(txt_stime.Value.ToString());
@@ -412,7 +412,7 @@ namespace selraria.aspx.jq
             string reason = sqlstr(tb_reason.Text.ToString());
             string creater = sqlstr(hd_creater.Value);
             string create_date = sqlstr(tb_create_date.Text);
-            string deptid = get_deptid(hd_perid);
+            string deptid = get_deptid(perid);
             string old_class = ddl_old_class.SelectedValue;
             string new_class = ddl_new_class.SelectedValue;
 
@@ -420,7 +420,7 @@ namespace selraria.aspx.jq
             //判断时间段是否符合已请假记录内的时间
             sql = @"select * from t_holiday_apply where s_date<=convert(datetime,'" + etime
                 + "') and (case hd_cancel when 0 then e_date else cancel_date end)>=convert(datetime,'" + stime
-                + "')" + (isnew ? "" : " and id<>" + id) + " and per_id='" + hd_perid + "'";
+                + "')" + (isnew ? "" : " and id<>" + id) + " and per_id='" + perid + "'";
             DataTable dtd = con.getdatatable(sql, "temp");
             if (isnew)
             {
@@ -443,11 +443,11 @@ namespace selraria.aspx.jq
                 try
                 {
                     sql = @"insert into t_holiday_apply(flow_type,per_id,hd_id,apply_date,s_date,e_date,old_class_id,new_class_id,reason,creater,create_date,dept_id,approve_state,next_approve_man,all_approve_man) values('"
-                      + next + "','" + hd_perid + "'," + sqlnum(hd_id)
+                      + flow_type + "','" + perid + "'," + sqlnum(hd_id)
                       + ",convert(datetime,'" + apply_date + "'),convert(datetime,'" + stime + "'),convert(datetime,'" + etime
                       + "')," + sqlnum(old_class) + "," + sqlnum(new_class)
                       + ",'" + reason
-                      + "','" + creater + "',convert(datetime,'" + create_date + "')," + deptid + ",'" + approve_state + "','" + next_flow + "','" + hd_perid + "') ";
+                      + "','" + creater + "',convert(datetime,'" + create_date + "')," + deptid + ",'" + approve_state + "','" + next_approve_man + "','" + perid + "') ";
                     SqlDataReader dr = con.getdatareader(sql + " select scope_identity() id");
                     if (dr.Read())
                     {
@@ -472,8 +472,8 @@ namespace selraria.aspx.jq
             {
                 try
                 {
-                    sql = " update t_holiday_apply set flow_type='" + next + "',per_id='" + hd_perid + "',dept_id=" + deptid + ",hd_id=" + sqlnum(hd_id) + ",s_date='" + stime + "',e_date='" + etime + "',old_class_id=" + sqlnum(old_class) + ",new_class_id=" + sqlnum(new_class) + ",reason='" + reason
-                       + "',next_approve_man='" + next_flow + "'  where id=" + id;
+                    sql = " update t_holiday_apply set flow_type='" + flow_type + "',per_id='" + perid + "',dept_id=" + deptid + ",hd_id=" + sqlnum(hd_id) + ",s_date='" + stime + "',e_date='" + etime + "',old_class_id=" + sqlnum(old_class) + ",new_class_id=" + sqlnum(new_class) + ",reason='" + reason
+                       + "',next_approve_man='" + next_approve_man + "'  where id=" + id;
                     con.executesql(sql);
                     ShowMessage("修改成功!");
                 }
@@ -492,7 +492,7 @@ namespace selraria.aspx.jq
             string cid = "";//流程表决策中的，审批人的职位代码
             string next_man = "";//指定的下一审批人
             string appstate = ddl_approve_state.SelectedValue;
-            string hd_perid = sqlstr(this.hd_perid.Value);
+            string perid = sqlstr(this.hd_perid.Value);
             string hd_id = ddl_hd.SelectedValue.ToString();
             string hd_name = ddl_hd.SelectedItem.Text;
             string cur_man = per.Userid;
@@ -524,7 +524,7 @@ namespace selraria.aspx.jq
                     appstate = "1";
                 if (appstate == "1")//编辑中
                 {
-                    cur_ap_role = get_role(hd_perid, "1");
+                    cur_ap_role = get_role(perid, "1");
                 }
                 else
                 {
@@ -549,7 +549,7 @@ namespace selraria.aspx.jq
 
                 if (appstate == "1")//编辑中
                 {
-                    cur_ap_role = get_role(hd_perid, "1");
+                    cur_ap_role = get_role(perid, "1");
                 }
                 else
                 {
@@ -587,7 +587,7 @@ namespace selraria.aspx.jq
             {
                 try
                 {
-                    sql = @"update t_kq_arrange_class set class_id=" + sqlnum(new_class) + ",if_move=1 where per_id='" + hd_perid + "' and ac_date between '" + stime + "' and '" + etime + "'";
+                    sql = @"update t_kq_arrange_class set class_id=" + sqlnum(new_class) + ",if_move=1 where per_id='" + perid + "' and ac_date between '" + stime + "' and '" + etime + "'";
                     con.executesql(sql);
                 }
                 catch { ShowMessage("提交失败!"); return; }
@@ -598,7 +598,7 @@ namespace selraria.aspx.jq
             string cur_per = "";
             if (appstate == "1")
             {
-                cur_per = hd_perid;
+                cur_per = perid;
             }
             else
             {
@@ -646,7 +646,7 @@ namespace selraria.aspx.jq
             {
                 note = "不同意。";
             }
-            string hd_perid = sqlstr(this.hd_perid.Value);
+            string perid = sqlstr(this.hd_perid.Value);
             string cur_man = per.Userid;
             string cur_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             string appstate = "4";//驳回
@@ -662,8 +662,8 @@ namespace selraria.aspx.jq
             }
             else
             {
-                cur_ap_role = get_role(hd_perid, "2");
-                sql1 = @" begin tran update t_holiday_apply set next_approve_man='" + hd_perid
+                cur_ap_role = get_role(perid, "2");
+                sql1 = @" begin tran update t_holiday_apply set next_approve_man='" + perid
                 + "',cur_approve_man='" + cur_man + "',all_approve_man=isnull(all_approve_man,'')+','+'" + cur_man + "',approve_state='" + appstate + "',approve_end_date='" + cur_date + "'  where id=" + id
                        + " insert into t_holiday_approve(apply_id,approve_man,approve_date,note,actions,cur_approve_role)  values("
                        + id + ",'" + cur_man + "','" + cur_date
