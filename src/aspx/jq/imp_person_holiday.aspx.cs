@@ -56,40 +56,36 @@ namespace selraria.aspx.jq
                     return;
                 }
 
-                ExcelDataReader.IExcelDataReader conn;
+                ExcelDataReader.IExcelDataReader reader;
                 try
                 {
-                    conn = ExcelDataReader.ExcelReaderFactory.CreateReader(System.IO.File.OpenRead(upFileName));
+                    reader = ExcelDataReader.ExcelReaderFactory.CreateReader(System.IO.File.OpenRead(upFileName));
                 }
                 catch
                 {
                     ShowMessage("1、请另存文件为标准Excel2003格式 2、请检查电脑中是否安装Excel2003或2007");
                     return;
                 }
-                DataTable dt_excelSheetName = new DataTable();
-                dt_excelSheetName.Columns.Add("TABLE_NAME");
-                while (conn.Name.ToLower() != "sheet1" && conn.NextResult()) { }
-                dt_excelSheetName.Rows.Add(conn.Name + "$");
+                while (reader.Name.ToLower() != "sheet1" && reader.NextResult()) { }
                 
                 
-                if (dt_excelSheetName.Rows[0]["TABLE_NAME"].ToString().ToLower() != "sheet1$")
+                if (reader.Name?.ToLower() != "sheet1")
                 {
-                    conn.Close();
+                    reader.Close();
                     ShowMessage("Excel工作表名称必须为‘sheet1’");
                     return;
                 }
                 //获取与某个特定Excel表格中的内容
-                ExcelDataReader.IExcelDataReader excel_adapter = conn;
                 DataSet dt_excelContent = new DataSet();
 
                 //在try里检查导入的文件格式 try内检查是否发生异常 因为初始化适配器的时候不会检查格式的正确性
                 try
                 {
                     DataTable dt_sheet = dt_excelContent.Tables.Add();
-                    excel_adapter.Read(); //首行为列名(HDR=Yes)
-                    for (int c = 0; c < excel_adapter.FieldCount; c++) dt_sheet.Columns.Add();
-                    while (excel_adapter.Read()) { object[] v = new object[excel_adapter.FieldCount]; excel_adapter.GetValues(v); dt_sheet.Rows.Add(v); }
-                    excel_adapter.Close();
+                    reader.Read(); //首行为列名(HDR=Yes)
+                    for (int c = 0; c < reader.FieldCount; c++) dt_sheet.Columns.Add();
+                    while (reader.Read()) { object[] v = new object[reader.FieldCount]; reader.GetValues(v); dt_sheet.Rows.Add(v); }
+                    reader.Close();
                 }
                 catch (Exception ex)
                 {
@@ -104,7 +100,7 @@ namespace selraria.aspx.jq
                     SqlConnection dataconn = new SqlConnection(ConfigurationSettings.AppSettings["SqlConn"]);
                     dataconn.Open();
                     SqlCommand insertCmd = null;
-                    int rowsCount = dt_excelContent.Tables[0].Columns.Count;
+                    int colCount = dt_excelContent.Tables[0].Columns.Count;
                     string val = "";
                     bool ifcheck = true;
                     decimal num = 0;
@@ -119,7 +115,7 @@ namespace selraria.aspx.jq
                             insertStr = "insert into t_person_holiday(per_id,nian,hd_id,hd_days,hd_times,use_days,use_times,s_date,e_date) values(";
                             List<SqlParameter> pars = new List<SqlParameter>();
                             //根据Excel中的列来构建insert语句 条数为该表中的列数
-                            for (int j = 0; j < rowsCount; j++)
+                            for (int j = 0; j < colCount; j++)
                             {
                                 val = dt_excelContent.Tables[0].Rows[i].ItemArray[j].ToString().Trim();
                                 //根据excel中列数分别判断val是否符合数据库约束
@@ -145,9 +141,9 @@ namespace selraria.aspx.jq
                                     case 2:
                                         try
                                         {
-                                            int hd_id = int.Parse(val);
+                                            int nian = int.Parse(val);
                                             insertStr += ",@p" + j;
-                                            pars.Add(new SqlParameter("@p" + j, hd_id));
+                                            pars.Add(new SqlParameter("@p" + j, nian));
                                         }
                                         catch
                                         {

@@ -47,8 +47,8 @@ namespace selraria.aspx.sys
                 }
 
                 fn = Path.GetFileName(fn);
-                string fndir = Path.GetExtension(fn);
-                if (fndir!=".xls" && fndir!=".xlsx")
+                string ext = Path.GetExtension(fn);
+                if (ext!=".xls" && ext!=".xlsx")
                 {
                     ShowMessage("上传文件扩展名必须是xls或xlsx!");
                     return;
@@ -141,14 +141,14 @@ namespace selraria.aspx.sys
                                 {
                                     // Column 3 holds a department name that is turned into its id;
                                     // an empty name stores 0.
-                                    int j1 = 0;
+                                    int deptid = 0;
                                     if (val != "")
                                     {
                                         string sql1 = string.Format("select id from t_system_department where dept_name='{0}'", val.Replace("'", "''"));
                                         DataTable dt2 = con.getdatatable(sql1, "a");
                                         if (dt2.Rows.Count > 0)
                                         {
-                                            j1 = int.Parse(dt2.Rows[0]["id"].ToString());
+                                            deptid = int.Parse(dt2.Rows[0]["id"].ToString());
                                         }
                                         else
                                         {
@@ -156,10 +156,10 @@ namespace selraria.aspx.sys
                                             // its id is read back as the maximum id.
                                             con.executesql("insert into t_system_department(parent_id,dept_name) values(0,'" + val.Replace("'", "''") + "')");
                                             dt2 = con.getdatatable("select max(id) id from t_system_department", "b");
-                                            j1 = int.Parse(dt2.Rows[0]["id"].ToString());                                          
+                                            deptid = int.Parse(dt2.Rows[0]["id"].ToString());                                          
                                         }
                                     }
-                                    sql = sql + "," + j1;                                    //判断是否是所属机构，因为部门名称可以直接转换成部门id,如果部门不存在，自动创建默认部门（自动创建的部门会在机构维护页面的左侧框的根节点，需维护）
+                                    sql = sql + "," + deptid;                                    //判断是否是所属机构，因为部门名称可以直接转换成部门id,如果部门不存在，自动创建默认部门（自动创建的部门会在机构维护页面的左侧框的根节点，需维护）
                                 }
                                 else
                                 {
