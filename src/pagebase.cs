@@ -230,7 +230,7 @@ namespace selraria
                 base.OnInit(e);
             }
         }
-        protected void dd()
+        protected void reload_per()
         {
             string perid = this.Page.Request.Params["perid"];
             if (perid == "" || perid == null || perid != per.Userid) return;
@@ -390,19 +390,17 @@ namespace selraria
             string condition = "";
             string tmp = "";
             string role = "";
-            string cur_approve_state = "";
 
             string[] arr, arr1;
             string sql = "select id,next_id,condition from t_flow_define  where flow_id='" + SqlText(flowid) + "' and cur_role='" + SqlText(cur_role) + "' and cur_approve_state='1'";
             DataTable dt = con.getdatatable(sql, "a");
             if (dt.Rows.Count > 0)
             {
-                cur_approve_state = dt.Rows[0]["condition"].ToString();
+                tmp = dt.Rows[0]["condition"].ToString();
                 next_id = dt.Rows[0]["next_id"].ToString();
 
-                tmp = cur_approve_state;
                 arr = tmp.Split(';');
-                if (cur_approve_state != "")
+                if (tmp != "")
                 {
                     condition = arr[0].ToString();
                     if (condition.IndexOf(",") > 0)
@@ -709,7 +707,7 @@ namespace selraria
             string maildoc_body = "";
             string frommail = "";
             string tomail = "";
-            string str1 = "";
+            string subject = "";
             SmtpClient client = new SmtpClient();
             sql = "select p.dept_id,p.per_name,d.parent_id from t_system_person p,t_system_department d  where p.dept_id=d.id and  p.per_id='" + SqlText(perid) + "'";
             DataTable dt = con.getdatatable(sql, "a");
@@ -766,12 +764,12 @@ namespace selraria
             try
             {
                 dr = con.getdatareader(sql);
-                str1 = "请假待审批";
+                subject = "请假待审批";
                 while (dr.Read())
                 {
                     frommail = perid + "@mail.example";
                     tomail = dr["per_id"].ToString() + "@mail.example";
-                    MailMessage mail = new MailMessage(frommail, tomail, str1, desc);
+                    MailMessage mail = new MailMessage(frommail, tomail, subject, desc);
                     client.Send(mail);
                 }
                 dr.Close();
@@ -788,7 +786,7 @@ namespace selraria
         protected void sendinfo_bh(string apply_perid, string approve_perid)
         {
             //向申请人发送驳回通知邮件
-            string applyname = "";
+            string approvename = "";
             string perid = "";
             string deptid = "";
             string pardeptid = "";
@@ -805,13 +803,13 @@ namespace selraria
             SqlDataReader dr = con.getdatareader(sql);
             if (dr.Read())
             {
-                applyname = dr["per_name"].ToString();
+                approvename = dr["per_name"].ToString();
             }
             dr.Close();
             con.sqlcon.Close();
             frommail = approve_perid + "@mail.example";
             tomail = apply_perid + "@mail.example";
-            maildoc_body = applyname + " 于 " + System.DateTime.Now.ToString("yyyy-MM-dd:HH:mm:ss") + " 驳回请假单!";
+            maildoc_body = approvename + " 于 " + System.DateTime.Now.ToString("yyyy-MM-dd:HH:mm:ss") + " 驳回请假单!";
             try
             {
                 MailMessage mail = new MailMessage(frommail, tomail, "驳回申请", maildoc_body);
