@@ -130,9 +130,9 @@ namespace selraria.aspx
 			e.Row.Cells[2].Visible=false;
 			if(e.Row.RowType==DataControlRowType.DataRow)
 			{
-				string id=e.Row.Cells[0].Text;
-				string per_id=e.Row.Cells[1].Text;
-				e.Row.Attributes.Add("onclick","onclk('gv','"+ id +"','"+ per_id +"')");
+				string per_id=e.Row.Cells[0].Text;
+				string per_name=e.Row.Cells[1].Text;
+				e.Row.Attributes.Add("onclick","onclk('gv','"+ per_id +"','"+ per_name +"')");
 			}
 		}
 

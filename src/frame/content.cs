@@ -168,7 +168,7 @@ namespace selraria.frame
                 string rid = dr["cur_approve_role"].ToString();
                 string rname = dr["cur_approve_role_name"].ToString();
                 string hdname = dr["hd_name"].ToString(); //假期类型
-                string peridnext = dr["next_man"].ToString();
+                string next_man_name = dr["next_man"].ToString();
 
                 // Cell 3 shows who must act next: the approval role name when flow_type is 0,
                 // otherwise the named next approver.
@@ -176,7 +176,7 @@ namespace selraria.frame
                 {
                     // Names are HTML-encoded because Cell.Text is written to the page unescaped.
                     if (ft == "0") e.Row.Cells[3].Text = "(" + System.Web.HttpUtility.HtmlEncode(rname) + ") 待审批";
-                    else e.Row.Cells[3].Text = "(" + System.Web.HttpUtility.HtmlEncode(peridnext) + ") 待审批";
+                    else e.Row.Cells[3].Text = "(" + System.Web.HttpUtility.HtmlEncode(next_man_name) + ") 待审批";
                 }
 
                 #region 查看

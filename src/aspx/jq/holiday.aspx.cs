@@ -40,15 +40,15 @@ namespace selraria.aspx.jq
         {
             string msg = "";
             StringBuilder sb = new StringBuilder();
-            Type_nxj db;
+            Type_nxj nxj;
             List<Type_nxj> tolist = new List<Type_nxj>();
             SqlDataReader dr = con.getdatareader("select * from t_nxj");
             while (dr.Read())
             {
-                db.min1 = Convert.ToDouble(dr["min1"].ToString());
-                db.max1 = Convert.ToDouble(dr["max1"].ToString());
-                db.jq_days = Convert.ToDouble(dr["jq_days"].ToString());
-                tolist.Add(db);
+                nxj.min1 = Convert.ToDouble(dr["min1"].ToString());
+                nxj.max1 = Convert.ToDouble(dr["max1"].ToString());
+                nxj.jq_days = Convert.ToDouble(dr["jq_days"].ToString());
+                tolist.Add(nxj);
             }
             dr.Close(); con.sqlcon.Close();
 

@@ -36,10 +36,10 @@ namespace selraria.aspx.sys
         {
             string deptname = this.tbDeptName.Text;
             string sortid = this.txt_sort_id.Text;
-            string pfuncid = this.hd_dept_id.Value;
-            if ((pfuncid == "") || (pfuncid == null))
+            string parentid = this.hd_dept_id.Value;
+            if ((parentid == "") || (parentid == null))
             {
-                pfuncid = "0";
+                parentid = "0";
             }
             if (this.isnew)
             {
@@ -53,11 +53,11 @@ namespace selraria.aspx.sys
                 }
                 dr.Close();
                 this.con.sqlcon.Close();
-                this.sql = "insert into t_system_department(parent_id,dept_name,sort_id) values('" + SqlText(pfuncid) + "','" + SqlText(deptname) + "','" + SqlText(sortid) + "')";
+                this.sql = "insert into t_system_department(parent_id,dept_name,sort_id) values('" + SqlText(parentid) + "','" + SqlText(deptname) + "','" + SqlText(sortid) + "')";
             }
             else
             {
-                this.sql = "update t_system_department set dept_name='" + SqlText(deptname) + "',parent_id='" + SqlText(pfuncid) + "',sort_id='" + SqlText(sortid) + "' where id='" + SqlText(this.deptid) + "'";
+                this.sql = "update t_system_department set dept_name='" + SqlText(deptname) + "',parent_id='" + SqlText(parentid) + "',sort_id='" + SqlText(sortid) + "' where id='" + SqlText(this.deptid) + "'";
             }
             try
             {

@@ -189,15 +189,15 @@ namespace selraria.aspx.sys
 		private void DataGridDataBind()
 		{
 			#region 组织查询语句
-			string tj;
+			string swhere;
 			if(txtvalue!="" && txtvalue!=null && isSearchField(this.tj))
 			{
-				tj=" and "+this.tj+" like '%"+txtvalue.Replace("'","''")+"%'" ;
+				swhere=" and "+this.tj+" like '%"+txtvalue.Replace("'","''")+"%'" ;
 			}
 			else
-				tj="";
+				swhere="";
 			
-            sql="select * from t_system_baseinfo where info_type='"+type_id.Replace("'","''")+"' "+tj.ToString()+" "; 				
+            sql="select * from t_system_baseinfo where info_type='"+type_id.Replace("'","''")+"' "+swhere+" "; 				
 
 			#endregion
 			DataView dv=new DataView();
@@ -312,9 +312,9 @@ namespace selraria.aspx.sys
 				int rowNum=(e.Row.RowIndex)+1+(Pager1.CurrentPageIndex-1)*Pager1.PageSize;
 				e.Row.Cells[0].Text=(rowNum).ToString();	
 				DataRowView rowv = (DataRowView) e.Row.DataItem;
-				int type=System.Convert.ToInt32(rowv["id"].ToString());
+				int info_id=System.Convert.ToInt32(rowv["id"].ToString());
 				
-				if(type<=8)
+				if(info_id<=8)
 				{
 					e.Row.Enabled=false;
 				}

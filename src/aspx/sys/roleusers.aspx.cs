@@ -231,7 +231,7 @@ namespace selraria.aspx.sys
 		{
 			string strSql;
 			DataView dv;
-			string sql;
+			string sortExpr;
 			if(txtConVal=="" || txtConVal==null)
 				condition="";
 			else
@@ -253,8 +253,8 @@ namespace selraria.aspx.sys
 			}
 
 			
-			sql = ViewState["SortOrder"] + " " + ViewState["OrderDire"] ;
-			dv.Sort = sql;
+			sortExpr = ViewState["SortOrder"] + " " + ViewState["OrderDire"] ;
+			dv.Sort = sortExpr;
 			Pager1.RecordCount =dv.Count;
 			Pager1.PageSize=Int32.Parse(rownum);
 			Pager1.CurrentPageIndex=currentPage;
@@ -269,7 +269,7 @@ namespace selraria.aspx.sys
 		{
 			string strSql;
 			DataView dv;
-			string sql;
+			string sortExpr;
 			if(txtConVal2=="" || txtConVal2==null)
 				condition="";
 			else
@@ -291,8 +291,8 @@ namespace selraria.aspx.sys
 			}
 
 			
-			sql = ViewState["SortOrder"] + " " + ViewState["OrderDire"] ;
-			dv.Sort = sql;
+			sortExpr = ViewState["SortOrder"] + " " + ViewState["OrderDire"] ;
+			dv.Sort = sortExpr;
 			Pager2.RecordCount =dv.Count;
 			Pager2.PageSize=Int32.Parse(rownum);
 			Pager2.CurrentPageIndex=currentPage;

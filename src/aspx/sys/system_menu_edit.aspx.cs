@@ -129,8 +129,7 @@ namespace selraria.aspx.sys
 
 		private void bind_ddl()
 		{	
-			string c="select * from t_system_menu where parent_id=0";
-			DataView dv=con.getdataview(c,"a");
+			DataView dv=con.getdataview("select * from t_system_menu where parent_id=0","a");
 			ddl_parent.DataSource=dv;
 			ddl_parent.DataTextField="menu_name";
 			ddl_parent.DataValueField="id";

@@ -21,7 +21,7 @@ namespace selraria.aspx.tj
         public string ym="";
         public string deptname="";
         public string deptid="";
-        public bool b = true;
+        public bool tj_ok = true;
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -222,8 +222,8 @@ namespace selraria.aspx.tj
             {
                 int rowid = e.Row.RowIndex + 1 + (Pager1.CurrentPageIndex - 1) * Pager1.PageSize;
                 e.Row.Cells[0].Text = rowid.ToString();
-                String tt = gdv.DataKeys[e.Row.RowIndex].Value.ToString();
-                e.Row.Attributes.Add("onclick", "OnRowClick('gdv','hd','" + tt + "')");
+                String id = gdv.DataKeys[e.Row.RowIndex].Value.ToString();
+                e.Row.Attributes.Add("onclick", "OnRowClick('gdv','hd','" + id + "')");
             }
         }
         private void tj(string pi_month,string perordept, int flag)
@@ -241,7 +241,7 @@ namespace selraria.aspx.tj
             }
             catch (Exception ex)
             {
-                b = false; return;
+                tj_ok = false; return;
             }
             finally
             {
@@ -285,7 +285,7 @@ namespace selraria.aspx.tj
                             this.tj(ym, dept1, 1);
 
                         }
-                        if (b)
+                        if (tj_ok)
                         {
                             this.ShowMessage("统计完成!");
                             DataGridDataBind();
@@ -298,7 +298,7 @@ namespace selraria.aspx.tj
                     else if (perid != "")
                     {
                         this.tj(ym, perid, 0);
-                        if (b)
+                        if (tj_ok)
                         {
                             this.ShowMessage("统计完成!");
                             DataGridDataBind();
@@ -311,7 +311,7 @@ namespace selraria.aspx.tj
                     else if (deptid=="" && perid=="")
                     {
                         this.tj(ym, "",2);
-                        if (b)
+                        if (tj_ok)
                         {
                             this.ShowMessage("统计完成!");
                             DataGridDataBind();
